@@ -1,0 +1,78 @@
+using System.Net.Http.Json;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
+using PWA.Client.Components;
+using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.Extensions.Localization;
+using PWA.Client.Shared.ResourceFiles;
+using PWA.Shared;
+using Radzen;
+using Microsoft.AspNetCore.Components.Web;
+
+namespace PWA.Client.Shared
+{
+    [Authorize]
+    [Route("/dirtsurcharge/{TimeRecordId}")]
+    public partial class DirtSurcharge
+    {
+        [Inject] private HttpClient Http { get; set; }
+        [Inject] private DialogService dialogService { get; set; }
+        [Inject] IStringLocalizer<Resource> Lang { get; set; }
+        [Inject] private NavigationManager NavManager { get; set; }
+        [Inject] private IAuthorizationService AuthorizationService { get; set; }
+
+        private string messageStyles = "visibility:hidden";
+        private bool disabled = false;
+        private string? message;
+
+        [Parameter]
+        public int TimeRecordId { get; set; }
+        private RecordTimeDTO recordTimeDTO = new RecordTimeDTO();
+
+        protected override async Task OnInitializedAsync()
+        {
+            var result = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/RecordTime/GetAsync?timeRecordId={TimeRecordId.ToString()}");
+            recordTimeDTO = result;
+        }
+
+        private async Task HandleValidSubmitAddDirtSurchargeDetails(EditContext editContext)
+        {
+            try
+            {
+
+                var newModel = (RecordTimeDTO)editContext.Model;
+                newModel.DirtSurchargeTimeString = newModel.DirtSurchargeTime.ToString();
+                newModel.CurrentPage = "popup";
+                newModel.FormId = "frmDirtSurcharge";
+                editContext.Validate();
+
+                var result = await Http.PostAsJsonAsync("/api/RecordTime/PostAddDirtSurchargeDetailsAsync", newModel);
+
+                if (result.IsSuccessStatusCode)
+                {
+                    dialogService.Close("UPDATED");
+                }
+
+                var response = await result.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
+            }
+            catch (AccessTokenNotAvailableException exception)
+            {
+                exception.Redirect();
+            }
+            catch (Exception ex)
+            {
+                disabled = true; messageStyles = "color:red";
+                this.message = (string)Lang["ErrorProcessingForm"] + ex;
+            }
+        }
+        private void SetTimeRecordDetailsTime(string value) 
+        {
+            var result = TimeSpan.TryParse(value, out var NewDirtSurchargeTime);
+            if (result)
+            {
+                recordTimeDTO.DirtSurchargeTime = NewDirtSurchargeTime; 
+            }
+        }
+    }
+}
