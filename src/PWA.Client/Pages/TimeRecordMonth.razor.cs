@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.Localization;
-using PWA.Client.Dialogs;
 using PWA.Shared;
 using Radzen;
 using System.Net.Http;
@@ -12,7 +11,6 @@ using System.Net.Http.Json;
 using System.Threading.Tasks;
 using PWA.Client.Shared;
 using PWA.Client.Shared.ResourceFiles;
-using PWA.Shared.Enums;
 
 namespace PWA.Client.Pages
 {
