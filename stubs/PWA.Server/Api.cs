@@ -16,6 +16,95 @@ public static class Api
 
     private static string Me(HttpContext http) => (string)http.Items["employee"];
 
+    private static TimeSpan Duration(string text) =>
+        TimeSpan.TryParse(text, CultureInfo.InvariantCulture, out var duration) ? duration : TimeSpan.Zero;
+
+    /// <summary>The record with its details, each detail time as HH:mm.</summary>
+    private static RecordTimeDTO Dto(TimeRecord record) => new()
+    {
+        TimeRecordId = record.Id,
+        CustomerName = record.CustomerName,
+        DateStart = record.Times[0] ?? DateTimeOffset.MinValue,
+        DateStartFirstCustomer = record.Times[1] ?? DateTimeOffset.MinValue,
+        DateEndLastCustomer = record.Times[2] ?? DateTimeOffset.MinValue,
+        DateCompleted = record.Times[3] ?? DateTimeOffset.MinValue,
+        CurrentTimeRecordItemType = record.NextItem,
+        DayCompleted = record.NextItem == 0 || record.IsAbsence,
+        IsDateError = record.IsDateError,
+        IsCommitted = record.IsCommitted,
+        IsUserTimeApproved = record.IsUserTimeApproved,
+        IsApproved = record.IsApproved,
+        IsAbsence = record.IsAbsence,
+        AbsenceTimeRecordDetailId = record.AbsenceDetailId,
+        AbsenceType = record.AbsenceType,
+        AbsenceTypeName = record.AbsenceDetailId > 0 ? record.AbsenceType : null,
+        AbsenceComment = record.AbsenceComment,
+        NoCantinaOrder = record.NoCantinaOrder,
+        MountingOrder = record.MountingOrder,
+        MountingTime = record.MountingTime,
+        MountingTimeString = record.MountingTime.ToString(@"hh\:mm"),
+        DirtSurchargeOrder = record.DirtSurchargeOrder,
+        DirtSurchargeTime = record.DirtSurchargeTime,
+        DirtSurchargeTimeString = record.DirtSurchargeTime.ToString(@"hh\:mm"),
+        OvernightOrder = record.OvernightOrder,
+        OvernightTime = record.OvernightTime,
+        OvernightTimeString = record.OvernightTime.ToString(@"hh\:mm")
+    };
+
+    /// <summary>
+    /// The employee's day for a page: the day's record of the type (for standby and emergency the one still open;
+    /// blank with the first stamp next when there is none), dated that day at the current time of day.
+    /// </summary>
+    private static RecordTimeDTO Day(Store store, string employee, DateTime date, string type)
+    {
+        var records = store.TimeRecords.Where(record => record.Employee == employee && record.Type == type && record.Date == date).ToList();
+        var open = records.FirstOrDefault(record => type == "daily" || record.NextItem != 0);
+        var day = open != null ? Dto(open) : new RecordTimeDTO { CurrentTimeRecordItemType = 1 };
+        day.DateActive = Store.At(date, DateTime.Now.TimeOfDay);
+        day.DatePrevious = date.AddDays(-1);
+        day.DateNext = date.AddDays(1);
+        day.WeekNumber = ISOWeek.GetWeekOfYear(date);
+        day.DayNumber = (int)date.DayOfWeek;
+        day.UnapprovedRecordCount = records.Count(record => !record.IsUserTimeApproved);
+        day.IsStandbyWeekSet = store.StandbyDays.Contains((employee, date));
+        day.IsNotTaskTimeCompleted = store.IsTaskRunning(employee);
+        return day;
+    }
+
+    /// <summary>Sets the record's next stamp.</summary>
+    private static IResult Stamp(TimeRecord record, DateTimeOffset time)
+    {
+        if (record.NextItem == 0 || record.IsAbsence || record.IsUserTimeApproved)
+        {
+            return Refused("DateActive", "All the times of this record are set");
+        }
+        record.Times[record.NextItem - 1] = time;
+        return Saved;
+    }
+
+    /// <summary>Sets one stamp of the record to the time of day in the text, on the record's own date.</summary>
+    private static IResult EditTime(TimeRecord record, int item, string text)
+    {
+        var timeOfDay = Store.ParseTimeOfDay(text);
+        if (record == null || timeOfDay == null)
+        {
+            return Refused(Stamps[item], "No such time record, or no time");
+        }
+        record.Times[item] = Store.At(record.Date, timeOfDay.Value);
+        return Saved;
+    }
+
+    /// <summary>Saves a detail of the day when its order or reason is filled in.</summary>
+    private static IResult Detail(TimeRecord record, string field, string order, Action<TimeRecord> save)
+    {
+        if (record == null || string.IsNullOrWhiteSpace(order))
+        {
+            return Refused(field, "Please fill in the order, customer or reason");
+        }
+        save(record);
+        return Saved;
+    }
+
     public static void MapApi(this WebApplication app, Store store)
     {
         var api = app.MapGroup("/api").AddEndpointFilter(async (context, next) =>
@@ -28,6 +117,84 @@ public static class Api
             context.HttpContext.Items["employee"] = employee;
             return await next(context);
         });
+
+        api.MapGet("/RecordTime/GetAsync", (HttpContext http, string date, int? timeRecordId) => timeRecordId == null
+            ? Results.Json(Day(store, Me(http), Store.ParseDate(date), "daily"))
+            : store.Record(Me(http), timeRecordId.Value) is { } record ? Results.Json(Dto(record)) : Results.NotFound());
+
+        api.MapPost("/RecordTime/PostAsync", (HttpContext http, RecordTimeDTO dto) =>
+        {
+            var record = store.TimeRecords.FirstOrDefault(record => record.Employee == Me(http) && record.Type == "daily" && record.Date == dto.DateActive.Date);
+            if (record == null)
+            {
+                store.TimeRecords.Add(record = new TimeRecord { Id = store.NextId(), Employee = Me(http), Date = dto.DateActive.Date });
+            }
+            return Stamp(record, dto.DateActive);
+        });
+
+        for (var item = 0; item < Stamps.Length; item++)
+        {
+            var stamp = Stamps[item];
+            var index = item;
+            string Text(object dto) => (string)dto.GetType().GetProperty(stamp + "String").GetValue(dto);
+            api.MapPost($"/RecordTime/Post{stamp}Async", (HttpContext http, RecordTimeDTO dto) => EditTime(store.Record(Me(http), dto.TimeRecordId), index, Text(dto)));
+            api.MapPost($"/TimeRecordList/Post{stamp}Async", (HttpContext http, TimeRecordListDTO dto) => EditTime(store.Record(Me(http), dto.TimeRecordId), index, Text(dto)));
+        }
+
+        api.MapPost("/RecordTime/PostCommitAsync", (HttpContext http, RecordTimeDTO dto) =>
+        {
+            var record = store.Record(Me(http), dto.TimeRecordId);
+            if (record == null || record.NextItem != 0 || record.IsDateError)
+            {
+                return Refused("TimeRecordId", "The day is not completed, or its times are out of order");
+            }
+            record.IsCommitted = record.IsUserTimeApproved = true;
+            return Saved;
+        });
+
+        api.MapPost("/RecordTime/PostRecordLeaveOfAbsenseAsync", (HttpContext http, RecordTimeDTO dto) =>
+        {
+            var date = dto.DateActive.Date;
+            if (date.DayOfWeek is DayOfWeek.Saturday or DayOfWeek.Sunday
+                || store.TimeRecords.Any(record => record.Employee == Me(http) && record.Type == "daily" && record.Date == date))
+            {
+                return Refused("DateActive", "Leave of absence is for a weekday without a record");
+            }
+            store.TimeRecords.Add(new TimeRecord { Id = store.NextId(), Employee = Me(http), Date = date, IsAbsence = true, IsUserTimeApproved = true });
+            return Saved;
+        });
+
+        api.MapPost("/RecordTime/PostAddAbsensceDetailsAsync", (HttpContext http, RecordTimeDTO dto) =>
+            Detail(store.Record(Me(http), dto.TimeRecordId) is { IsAbsence: true } record ? record : null, "AbsenceType", dto.AbsenceType, record =>
+            {
+                record.AbsenceDetailId = store.NextId();
+                record.AbsenceType = dto.AbsenceType;
+                record.AbsenceComment = dto.TimeRecordDetailsComment;
+            }));
+
+        api.MapPost("/RecordTime/PostAddCantinaDetailsAsync", (HttpContext http, RecordTimeDTO dto) =>
+            Detail(store.Record(Me(http), dto.TimeRecordId), "NoCantinaOrder", dto.NoCantinaOrder, record => record.NoCantinaOrder = dto.NoCantinaOrder));
+
+        api.MapPost("/RecordTime/PostAddMountingDetailsAsync", (HttpContext http, RecordTimeDTO dto) =>
+            Detail(store.Record(Me(http), dto.TimeRecordId), "MountingOrder", dto.MountingOrder, record =>
+            {
+                record.MountingOrder = dto.MountingOrder;
+                record.MountingTime = Duration(dto.MountingTimeString);
+            }));
+
+        api.MapPost("/RecordTime/PostAddDirtSurchargeDetailsAsync", (HttpContext http, RecordTimeDTO dto) =>
+            Detail(store.Record(Me(http), dto.TimeRecordId), "DirtSurchargeOrder", dto.DirtSurchargeOrder, record =>
+            {
+                record.DirtSurchargeOrder = dto.DirtSurchargeOrder;
+                record.DirtSurchargeTime = Duration(dto.DirtSurchargeTimeString);
+            }));
+
+        api.MapPost("/RecordTime/PostAddOvernightDetailsAsync", (HttpContext http, RecordTimeDTO dto) =>
+            Detail(store.Record(Me(http), dto.TimeRecordId), "OvernightOrder", dto.OvernightOrder, record =>
+            {
+                record.OvernightOrder = dto.OvernightOrder;
+                record.OvernightTime = Duration(dto.OvernightTimeString);
+            }));
 
         api.MapGet("/Employees/GetEmployeesAsync", () =>
             Results.Json(store.Employees.Select(name => new EmployeeDTO { Name = name }).ToList()));

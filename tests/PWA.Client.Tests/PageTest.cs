@@ -16,7 +16,7 @@ public class ServerFactory : WebApplicationFactory<global::Program>
     /// <summary>An HttpClient for the server, with the access token that its sign-in endpoints issue to the employee.</summary>
     public async Task<HttpClient> SignIn(string employee)
     {
-        var http = CreateClient(new WebApplicationFactoryClientOptions { AllowAutoRedirect = false });
+        var http = CreateDefaultClient(new YieldingHandler());
         var authorized = await http.PostAsync("connect/authorize", new FormUrlEncodedContent(new Dictionary<string, string>
         {
             ["name"] = employee,
@@ -35,6 +35,16 @@ public class ServerFactory : WebApplicationFactory<global::Program>
         var tokens = await token.Content.ReadFromJsonAsync<JsonElement>();
         http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", tokens.GetProperty("access_token").GetString());
         return http;
+    }
+
+    /// <summary>Answers the way a browser's fetch does: never before its caller has awaited the answer.</summary>
+    private class YieldingHandler : DelegatingHandler
+    {
+        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+        {
+            await Task.Yield();
+            return await base.SendAsync(request, cancellationToken);
+        }
     }
 }
 

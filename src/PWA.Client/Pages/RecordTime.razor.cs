@@ -133,7 +133,7 @@ public class RecordTime  : ComponentBase, IDisposable
         {
             return recordTimeDTO.AbsenceType switch
             {
-                "Vacation" => Lang["Vacatioin"],
+                "Vacation" => Lang["Vacation"],
                 "Other" => Lang["Other"],
                 "Sick" => Lang["Sick"],
                 "Leave" => Lang["LeaveOfAbsence"],
@@ -511,6 +511,17 @@ public class RecordTime  : ComponentBase, IDisposable
             }
         }
 
+        if (recordTimeDTO.TimeRecordId > 0)
+        {
+            builder.OpenElement(346, "div");
+            builder.AddAttribute(347, "class", "row pt-3");
+            AddDialogButton<NoCantina>(builder, 348, "NoCantina");
+            AddDialogButton<Mounting>(builder, 352, "Mounting");
+            AddDialogButton<DirtSurcharge>(builder, 356, "DirtSurcharge");
+            AddDialogButton<Overnight>(builder, 360, "Overnight");
+            builder.CloseElement();
+        }
+
         builder.OpenComponent<SallarySummary>(342);
         builder.AddAttribute(343, "dateRequest", date);
         builder.AddAttribute(344, "salaryReportType", 6);
@@ -526,6 +537,16 @@ public class RecordTime  : ComponentBase, IDisposable
         builder.AddAttribute(sequence + 1, "Model", recordTimeDTO);
         builder.AddAttribute(sequence + 2, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, onValidSubmit));
         builder.AddAttribute(sequence + 3, "ChildContent", (RenderFragment<EditContext>)(context => content));
+        builder.CloseComponent();
+    }
+
+    private void AddDialogButton<TDialog>(RenderTreeBuilder builder, int sequence, string titleKey) where TDialog : ComponentBase
+    {
+        builder.OpenComponent<RadzenButton>(sequence);
+        builder.AddAttribute(sequence + 1, "Text", Lang[titleKey].Value);
+        builder.AddAttribute(sequence + 2, "Style", "margin-right: 10px");
+        builder.AddAttribute(sequence + 3, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, () =>
+            DialogService.Open<TDialog>(Lang[titleKey], new Dictionary<string, object> { { "TimeRecordId", recordTimeDTO.TimeRecordId } })));
         builder.CloseComponent();
     }
 
