@@ -196,6 +196,54 @@ public static class Api
                 record.OvernightTime = Duration(dto.OvernightTimeString);
             }));
 
+        foreach (var type in new[] { "standby", "emergency" })
+        {
+            var page = type == "standby" ? "Standby" : "Emergency";
+            api.MapGet($"/{page}/GetAsync", (HttpContext http, string date) => Results.Json(Day(store, Me(http), Store.ParseDate(date), type)));
+
+            api.MapPost($"/{page}/PostAsync", (HttpContext http, RecordTimeDTO dto) =>
+            {
+                var record = store.Record(Me(http), dto.TimeRecordId);
+                if (record == null)
+                {
+                    if (string.IsNullOrWhiteSpace(dto.CustomerName))
+                    {
+                        return Refused("CustomerName", "Please fill in the customer name");
+                    }
+                    store.TimeRecords.Add(record = new TimeRecord { Id = store.NextId(), Employee = Me(http), Type = type, Date = dto.DateActive.Date, CustomerName = dto.CustomerName });
+                }
+                return Stamp(record, dto.DateActive);
+            });
+
+            api.MapPost($"/{page}/PostApproveDayAsync", (HttpContext http, RecordTimeDTO dto) =>
+            {
+                foreach (var record in store.TimeRecords.Where(record => record.Employee == Me(http) && record.Type == type && record.Date == dto.DateActive.Date))
+                {
+                    record.IsUserTimeApproved = true;
+                }
+                return Saved;
+            });
+        }
+
+        api.MapPost("/Standby/PostAddStandbyWeekAsync", (HttpContext http, RecordTimeDTO dto) =>
+        {
+            store.StandbyDays.Add((Me(http), dto.DateActive.Date));
+            return Saved;
+        });
+
+        api.MapGet("/TimeRecordList/GetAsync", (HttpContext http, string type, string date) => Results.Json(store.TimeRecords
+            .Where(record => record.Employee == Me(http) && record.Type == type && record.Date == Store.ParseDate(date))
+            .Select(record => new TimeRecordListDTO
+            {
+                TimeRecordId = record.Id,
+                CustomerName = record.CustomerName,
+                DateStart = record.Times[0]?.DateTime ?? DateTime.MinValue,
+                DateStartFirstCustomer = record.Times[1]?.DateTime ?? DateTime.MinValue,
+                DateEndLastCustomer = record.Times[2]?.DateTime ?? DateTime.MinValue,
+                DateCompleted = record.Times[3]?.DateTime ?? DateTime.MinValue,
+                IsUserTimeApproved = record.IsUserTimeApproved
+            }).ToList()));
+
         api.MapGet("/Employees/GetEmployeesAsync", () =>
             Results.Json(store.Employees.Select(name => new EmployeeDTO { Name = name }).ToList()));
 

@@ -95,8 +95,8 @@ public class RecordTimeTests : PageTest
         page.WaitForAssertion(() => page.Find("button:contains('Mounting')").Click(), Wait);
         dialogs.WaitForAssertion(() => Assert.NotNull(dialogs.Find("input[type=time]")), Wait);
 
-        dialogs.Find("form").Submit();
-        dialogs.WaitForAssertion(() => Assert.Contains("Order / customer / reason", dialogs.Markup), Wait);
+        await dialogs.Find("form").SubmitAsync();
+        Assert.Contains("Order / customer / reason", dialogs.Markup);
 
         dialogs.Find("input:not([type])").Change("Order 17");
         dialogs.Find("input[type=time]").Change("01:30");

@@ -36,7 +36,7 @@ namespace PWA.Client.Shared
         private string formId = string.Empty;
         private TimeRecordListDTO timeRecordListDTO = new();
 
-        private static readonly string[] headerKeys = { "Customername", "StartHome", "StartAssignment", "EndAssignment", "EndHome" };
+        private static readonly string[] headerKeys = { "CustomerName", "StartHome", "StartAssignment", "EndAssignment", "EndHome" };
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
