@@ -71,6 +71,17 @@ public static class Api
         return day;
     }
 
+    private static ProjectTaskTimeDTO Dto(TaskTime taskTime) => new()
+    {
+        CustomerName = taskTime.Task.CustomerName,
+        ProjectName = taskTime.Task.ProjectName,
+        ProjectTaskTitle = taskTime.Task.TaskTitle,
+        Comments = taskTime.Comments,
+        DateStarted = taskTime.Started,
+        DateStopped = taskTime.Stopped ?? DateTimeOffset.MinValue,
+        TaskTime = (taskTime.Stopped ?? DateTimeOffset.Now) - taskTime.Started
+    };
+
     /// <summary>Sets the record's next stamp.</summary>
     private static IResult Stamp(TimeRecord record, DateTimeOffset time)
     {
@@ -243,6 +254,46 @@ public static class Api
                 DateCompleted = record.Times[3]?.DateTime ?? DateTime.MinValue,
                 IsUserTimeApproved = record.IsUserTimeApproved
             }).ToList()));
+
+        api.MapGet("/Project/GetAsync", (HttpContext http, string date) =>
+        {
+            var day = Store.ParseDate(date);
+            var running = store.TaskTimes.FirstOrDefault(taskTime => taskTime.Employee == Me(http) && taskTime.Stopped == null);
+            return Results.Json(new RecordProjectTimeDTO
+            {
+                DateActive = Store.At(day, DateTime.Now.TimeOfDay),
+                DatePrevious = day.AddDays(-1),
+                DateNext = day.AddDays(1),
+                WeekNumber = ISOWeek.GetWeekOfYear(day),
+                ProjectList = store.ProjectTasks,
+                ProjectTaskId = store.ProjectTasks.FirstOrDefault()?.ProjectTaskId ?? 0,
+                ProjectTaskTimeDTO = running == null ? null : Dto(running)
+            });
+        });
+
+        // Ends the running task with its comments, or starts the chosen one.
+        api.MapPost("/Project/PostAsync", (HttpContext http, RecordProjectTimeDTO dto) =>
+        {
+            var running = store.TaskTimes.FirstOrDefault(taskTime => taskTime.Employee == Me(http) && taskTime.Stopped == null);
+            if (dto.ProjectTaskTimeDTO != null && running != null)
+            {
+                running.Stopped = dto.DateActive;
+                running.Comments = dto.ProjectTaskTimeDTO.Comments;
+                return Saved;
+            }
+            var task = store.ProjectTasks.FirstOrDefault(task => task.ProjectTaskId == dto.ProjectTaskId);
+            if (task == null || running != null)
+            {
+                return Refused("ProjectTaskId", "Please choose a project task, with no task running");
+            }
+            store.TaskTimes.Add(new TaskTime { Id = store.NextId(), Employee = Me(http), Task = task, Started = dto.DateActive });
+            return Saved;
+        });
+
+        api.MapGet("/TaskTimeRecordList/GetAsync", (HttpContext http) => Results.Json(store.TaskTimes
+            .Where(taskTime => taskTime.Employee == Me(http))
+            .OrderByDescending(taskTime => taskTime.Started)
+            .Select(Dto).ToList()));
 
         api.MapGet("/Employees/GetEmployeesAsync", () =>
             Results.Json(store.Employees.Select(name => new EmployeeDTO { Name = name }).ToList()));
