@@ -298,6 +298,47 @@ public static class Api
         api.MapGet("/Employees/GetEmployeesAsync", () =>
             Results.Json(store.Employees.Select(name => new EmployeeDTO { Name = name }).ToList()));
 
+        api.MapGet("/Salary/GetAsync", (string date) => Results.Json(new SalaryDTO { DateRequest = Store.ParseDate(date) }));
+
+        api.MapGet("/TimeRecordMonth/GetAsync", (int year, int month) =>
+        {
+            var first = new DateTime(year, month, 1);
+            var last = first.AddMonths(1).AddDays(-1);
+            return Results.Json(new TimeRecordMonthDTO
+            {
+                DateNow = first <= DateTime.Today && DateTime.Today <= last ? DateTime.Today : last,
+                MonthPrev = first.AddMonths(-1).Month,
+                YearPrev = first.AddMonths(-1).Year,
+                MonthNext = first.AddMonths(1).Month,
+                YearNext = first.AddMonths(1).Year
+            });
+        });
+
+        // One row a day of the month up to today, with that day's record (the daily one first) and its state.
+        api.MapGet("/TimeRecordListMonth/GetAsync", (HttpContext http, int year, int month) => Results.Json(Enumerable
+            .Range(0, DateTime.DaysInMonth(year, month))
+            .Select(day => new DateTime(year, month, 1).AddDays(day))
+            .Where(day => day <= DateTime.Today)
+            .Select(day =>
+            {
+                var record = store.TimeRecords.Where(record => record.Employee == Me(http) && record.Date == day).OrderBy(record => record.Type != "daily").FirstOrDefault();
+                return new TimeRecordListMonthDTO
+                {
+                    DateWorked = day,
+                    DayNumber = (int)day.DayOfWeek,
+                    WeekNumber = ISOWeek.GetWeekOfYear(day),
+                    TimeRecordId = record?.Id ?? 0,
+                    IsApproved = record?.IsApproved == true,
+                    IsCommitted = record?.IsCommitted == true,
+                    IsStandbyWeek = store.StandbyDays.Contains((Me(http), day))
+                };
+            }).ToList()));
+
+        api.MapGet("/ToSalary/GetAsync", () => Results.Json(store.PayrollReports.OrderByDescending(report => report.DateEnd).ToList()));
+
+        api.MapGet("/ToSalaryDetails/GetAsync", (int salaryReportId) =>
+            store.PayrollReport(salaryReportId) is { } report ? Results.Json(report) : Results.NotFound());
+
         api.MapGet("/SallarySummary/GetAsync", (HttpContext http, string date, int salaryReportType, int salaryReportId) =>
             Results.Json(Store.SalaryItems(store.SalaryRecords(Me(http), salaryReportType, Store.ParseDate(date), salaryReportId))));
     }

@@ -70,11 +70,11 @@ public abstract class PageTest : BunitContext, IClassFixture<ServerFactory>
 
     protected HttpClient Http { get; private set; }
 
-    /// <summary>Signs the test's employee in; the components then call the server as that employee.</summary>
-    protected async Task SignIn()
+    /// <summary>Signs the test's employee (or a seeded one) in; the components then call the server as that employee.</summary>
+    protected async Task SignIn(string employee = null)
     {
-        Http = await Server.SignIn(Employee);
+        Http = await Server.SignIn(employee ?? Employee);
         Services.AddSingleton(Http);
-        Authorization.SetAuthorized(Employee);
+        Authorization.SetAuthorized(employee ?? Employee);
     }
 }

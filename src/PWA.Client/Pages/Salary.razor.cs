@@ -64,6 +64,8 @@ namespace PWA.Client.Pages
 
         protected override async Task OnParametersSetAsync()
         {
+            // The route without a type leaves it null: that is the day's summary, type 0
+            salaryReportType ??= "0";
             // If the date is empty or invalid, set to DateTime.Now
             if (string.IsNullOrEmpty(date) || date == DateTime.MinValue.ToString("yyyy-MM-dd"))
             {

@@ -36,6 +36,8 @@ namespace PWA.Client.Pages
 
         protected override async Task OnInitializedAsync()
         {
+            // The route without an id leaves it null: that is the newest report, id 0
+            salaryReportId ??= "0";
             await LoadData();
         }
 
