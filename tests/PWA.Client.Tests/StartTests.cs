@@ -23,7 +23,8 @@ public class StartTests : PageTest
 
         Render<App>();
 
-        Assert.Equal("http://localhost/authentication/login?returnUrl=http%3A%2F%2Flocalhost%2Femployee", navigation.Uri);
+        Assert.Equal("http://localhost/authentication/login", navigation.Uri);
+        Assert.Contains("\"returnUrl\":\"http://localhost/employee\"", navigation.HistoryEntryState);
     }
 
     [Fact]

@@ -1,6 +1,7 @@
 using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
+using Microsoft.AspNetCore.Components.WebAssembly.Authentication;
 
 namespace PWA.Client.Shared
 {
@@ -11,7 +12,8 @@ namespace PWA.Client.Shared
 
         protected override void OnInitialized()
         {
-            Navigation.NavigateTo($"authentication/login?returnUrl={Uri.EscapeDataString(Navigation.Uri)}");
+            // The sign-in page reads the return URL from the navigation state, not from a returnUrl query
+            Navigation.NavigateToLogin("authentication/login");
         }
     }
 }
