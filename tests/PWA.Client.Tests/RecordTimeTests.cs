@@ -56,12 +56,12 @@ public class RecordTimeTests : PageTest
     {
         var page = await StampedDay();
 
-        page.Find("#DateStart").Change("23:59:00");
+        page.Find("#DateStart").Change("23:59:59");
         await Submit(page, "#DateStart");
 
         page.WaitForAssertion(() => Assert.Contains("Please check that the hours are correct", page.Markup), Wait);
         Assert.Empty(page.FindAll("input[value='Send for approval']"));
-        Assert.Equal("23:59:00", page.Find("#DateStart").GetAttribute("value"));
+        Assert.Equal("23:59:59", page.Find("#DateStart").GetAttribute("value"));
     }
 
     [Fact]
