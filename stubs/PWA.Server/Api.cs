@@ -67,7 +67,7 @@ public static class Api
         day.DayNumber = (int)date.DayOfWeek;
         day.UnapprovedRecordCount = records.Count(record => !record.IsUserTimeApproved);
         day.IsStandbyWeekSet = store.StandbyDays.Contains((employee, date));
-        day.IsNotTaskTimeCompleted = store.IsTaskRunning(employee);
+        day.IsNotTaskTimeCompleted = store.RunningTask(employee) != null;
         return day;
     }
 
@@ -258,7 +258,7 @@ public static class Api
         api.MapGet("/Project/GetAsync", (HttpContext http, string date) =>
         {
             var day = Store.ParseDate(date);
-            var running = store.TaskTimes.FirstOrDefault(taskTime => taskTime.Employee == Me(http) && taskTime.Stopped == null);
+            var running = store.RunningTask(Me(http));
             return Results.Json(new RecordProjectTimeDTO
             {
                 DateActive = Store.At(day, DateTime.Now.TimeOfDay),
@@ -274,7 +274,7 @@ public static class Api
         // Ends the running task with its comments, or starts the chosen one.
         api.MapPost("/Project/PostAsync", (HttpContext http, RecordProjectTimeDTO dto) =>
         {
-            var running = store.TaskTimes.FirstOrDefault(taskTime => taskTime.Employee == Me(http) && taskTime.Stopped == null);
+            var running = store.RunningTask(Me(http));
             if (dto.ProjectTaskTimeDTO != null && running != null)
             {
                 running.Stopped = dto.DateActive;

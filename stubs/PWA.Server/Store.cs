@@ -143,7 +143,8 @@ public class Store
     public TimeRecord Record(string employee, int timeRecordId) =>
         TimeRecords.FirstOrDefault(record => record.Id == timeRecordId && record.Employee == employee);
 
-    public bool IsTaskRunning(string employee) => TaskTimes.Any(task => task.Employee == employee && task.Stopped == null);
+    /// <summary>The employee's task that has started and not yet stopped, if any.</summary>
+    public TaskTime RunningTask(string employee) => TaskTimes.FirstOrDefault(task => task.Employee == employee && task.Stopped == null);
 
     /// <summary>The records that a salary report type selects (see SallarySummary).</summary>
     public IEnumerable<TimeRecord> SalaryRecords(string employee, int salaryReportType, DateTime date, int salaryReportId)
