@@ -1,4 +1,7 @@
+using System.Net.Http.Json;
 using AngleSharp.Dom;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
 using PWA.Client.Pages;
 using PWA.Shared;
 using Radzen.Blazor;
@@ -104,5 +107,21 @@ public class RecordTimeTests : PageTest
 
         dialogs.WaitForAssertion(() => Assert.DoesNotContain("Order / customer / reason", dialogs.Markup), Wait);
         page.WaitForAssertion(() => Assert.Matches(@"Mounting hours\s*</td>\s*<td[^>]*>1[.,]50", page.Markup), Wait);
+    }
+
+    [Fact]
+    public async Task A_dialog_opened_by_its_own_route_shows_the_records_saved_order()
+    {
+        await SignIn();
+        await Http.PostAsJsonAsync("api/RecordTime/PostAsync", new RecordTimeDTO { DateActive = DateTimeOffset.Now });
+        var day = await Http.GetFromJsonAsync<RecordTimeDTO>("api/RecordTime/GetAsync?date=");
+        day.MountingOrder = "Order 17";
+        day.MountingTimeString = "01:30";
+        await Http.PostAsJsonAsync("api/RecordTime/PostAddMountingDetailsAsync", day);
+        Services.GetRequiredService<NavigationManager>().NavigateTo($"mounting/{day.TimeRecordId}");
+
+        var app = Render<App>();
+
+        app.WaitForAssertion(() => Assert.Equal("Order 17", app.Find("input:not([type])").GetAttribute("value")), Wait);
     }
 }

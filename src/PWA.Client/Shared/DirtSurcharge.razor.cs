@@ -12,7 +12,7 @@ using Microsoft.AspNetCore.Components.Web;
 namespace PWA.Client.Shared
 {
     [Authorize]
-    [Route("/dirtsurcharge/{TimeRecordId}")]
+    [Route("/dirtsurcharge/{TimeRecordId:int}")]
     public partial class DirtSurcharge
     {
         [Inject] private HttpClient Http { get; set; }

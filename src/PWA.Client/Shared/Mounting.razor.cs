@@ -15,7 +15,7 @@ using System.Net.Http.Json;
 namespace PWA.Client.Shared
 {
     [Authorize]
-    [Route("/mounting/{TimeRecordId}")]
+    [Route("/mounting/{TimeRecordId:int}")]
     public class Mounting : ComponentBase
     {
         [Inject]

@@ -15,7 +15,7 @@ using System.Net.Http.Json;
 namespace PWA.Client.Shared
 {
     [Authorize]
-    [Route("/nocantina/{TimeRecordId}")]
+    [Route("/nocantina/{TimeRecordId:int}")]
     public class NoCantina : ComponentBase
     {
         [Inject]

@@ -22,7 +22,7 @@ using Timer = System.Timers.Timer;
 
 namespace PWA.Client.Shared
 {
-    [Route("/overnight/{TimeRecordId}")]
+    [Route("/overnight/{TimeRecordId:int}")]
     [Authorize]
     public partial class Overnight
     {
