@@ -58,5 +58,6 @@ public class ProjectTests : PageTest
 
         Assert.NotNull(page.Find("select"));
         Assert.Empty(page.FindAll("table"));
+        Assert.Contains("Please choose a project task", page.Find("div[style='color:red']").TextContent);
     }
 }

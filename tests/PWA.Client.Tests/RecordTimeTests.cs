@@ -55,6 +55,19 @@ public class RecordTimeTests : PageTest
     }
 
     [Fact]
+    public async Task A_stamp_whose_post_fails_shows_the_error()
+    {
+        await SignIn();
+        var page = Render<RecordTime>();
+        WaitForDay(page, DateTime.Today);
+        Http.Dispose();
+
+        await Submit(page, "button.btn-sq-lg");
+
+        Assert.Contains("There was an error processing the form", page.Find("div[style='color:red']").TextContent);
+    }
+
+    [Fact]
     public async Task A_time_edited_out_of_order_shows_the_date_error_instead_of_send_for_approval()
     {
         var page = await StampedDay();
@@ -109,12 +122,18 @@ public class RecordTimeTests : PageTest
         page.WaitForAssertion(() => Assert.Matches(@"Mounting hours\s*</td>\s*<td[^>]*>1[.,]50", page.Markup), Wait);
     }
 
-    [Fact]
-    public async Task A_dialog_opened_by_its_own_route_shows_the_records_saved_order()
+    /// <summary>Stamps the start of today's record and returns it.</summary>
+    private async Task<RecordTimeDTO> StampedRecord()
     {
         await SignIn();
         await Http.PostAsJsonAsync("api/RecordTime/PostAsync", new RecordTimeDTO { DateActive = DateTimeOffset.Now });
-        var day = await Http.GetFromJsonAsync<RecordTimeDTO>("api/RecordTime/GetAsync?date=");
+        return await Http.GetFromJsonAsync<RecordTimeDTO>("api/RecordTime/GetAsync?date=");
+    }
+
+    [Fact]
+    public async Task A_dialog_opened_by_its_own_route_shows_the_records_saved_order()
+    {
+        var day = await StampedRecord();
         day.MountingOrder = "Order 17";
         day.MountingTimeString = "01:30";
         await Http.PostAsJsonAsync("api/RecordTime/PostAddMountingDetailsAsync", day);
@@ -123,5 +142,22 @@ public class RecordTimeTests : PageTest
         var app = Render<App>();
 
         app.WaitForAssertion(() => Assert.Equal("Order 17", app.Find("input:not([type])").GetAttribute("value")), Wait);
+    }
+
+    [Fact]
+    public async Task No_cantina_shows_why_the_server_refused_it_and_that_a_failed_post_failed()
+    {
+        var day = await StampedRecord();
+        Services.GetRequiredService<NavigationManager>().NavigateTo($"nocantina/{day.TimeRecordId}");
+        var app = Render<App>();
+        app.WaitForAssertion(() => Assert.NotNull(app.Find("form")), Wait);
+
+        await app.Find("form").SubmitAsync();
+        Assert.Contains("Please fill in the order, customer or reason", app.Find("div[style='color:red']").TextContent);
+
+        app.Find("input:not([type])").Change("Order 17");
+        Http.Dispose();
+        await app.Find("form").SubmitAsync();
+        Assert.Contains("There was an error processing the form", app.Find("div[style='color:red']").TextContent);
     }
 }

@@ -87,7 +87,7 @@ public class StandbyTests : PageTest
     }
 
     [Fact]
-    public async Task An_empty_customer_name_starts_nothing()
+    public async Task An_empty_customer_name_starts_nothing_and_says_why()
     {
         var page = await Open<Emergency>("2026-12-07");
 
@@ -96,5 +96,24 @@ public class StandbyTests : PageTest
         Assert.Empty(page.FindAll("table"));
         Assert.Contains("Start home", page.Find(StampButton).TextContent);
         Assert.NotNull(page.Find("#CustomerName"));
+        Assert.Contains("Please fill in the customer name", page.Find("div[style='color:red']").TextContent);
     }
+
+    /// <summary>A post that throws, as when the network is gone, shows the page's error under its heading.</summary>
+    private async Task AFailedPostShowsTheError<T>() where T : IComponent
+    {
+        var page = await Open<T>("2026-12-07");
+        page.Find("#CustomerName").Change("Nordbygg AS");
+        Http.Dispose();
+
+        await Submit(page, StampButton);
+
+        Assert.Contains("There was an error processing the form", page.Find("div[style='color:red']").TextContent);
+    }
+
+    [Fact]
+    public Task A_failed_standby_post_shows_the_error() => AFailedPostShowsTheError<Standby>();
+
+    [Fact]
+    public Task A_failed_emergency_post_shows_the_error() => AFailedPostShowsTheError<Emergency>();
 }

@@ -127,6 +127,11 @@ namespace PWA.Client.Pages
 
             builder.AddMarkupContent(32, "<div class=\"row\"><div class=\"text-center col-12\"><h1>Utrykning</h1></div></div>");
 
+            builder.OpenElement(100, "div");
+            builder.AddAttribute(101, "style", messageStyles);
+            builder.AddContent(102, message);
+            builder.CloseElement();
+
             builder.OpenElement(33, "div");
             builder.AddAttribute(34, "class", "row");
             builder.OpenElement(35, "div");
@@ -273,6 +278,7 @@ namespace PWA.Client.Pages
 
             var result = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/Emergency/GetAsync?date={date}");
             recordTimeDTO = result;
+            messageStyles = "visibility:hidden";
             recordTimeDTO.CurrentPage = "emergency";
         }
 
@@ -304,6 +310,11 @@ namespace PWA.Client.Pages
                         Duration = 2000
                     };
                     NotificationService.Notify(message);
+                }
+                else
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", (await result.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>()).SelectMany(field => field.Value));
                 }
             }
             catch (AccessTokenNotAvailableException exception)

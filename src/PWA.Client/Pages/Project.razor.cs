@@ -137,6 +137,11 @@ namespace PWA.Client.Pages
             builder.CloseElement();
             builder.CloseElement();
 
+            builder.OpenElement(138, "div");
+            builder.AddAttribute(139, "style", messageStyles);
+            builder.AddContent(140, message);
+            builder.CloseElement();
+
             if (recordProjectTimeDTO.ProjectTaskTimeDTO == null)
             {
                 builder.OpenElement(39, "div");
@@ -341,6 +346,7 @@ namespace PWA.Client.Pages
             }
 
             recordProjectTimeDTO = await Http.GetFromJsonAsync<RecordProjectTimeDTO>("/api/Project/GetAsync?date=" + date);
+            messageStyles = "visibility:hidden";
             recordProjectTimeDTO.CurrentPage = "project";
             recordProjectTimeDTO.FormId = formId;
         }
@@ -361,6 +367,11 @@ namespace PWA.Client.Pages
                     StateHasChanged();
                     await RefreshProjectTimeList();
 
+                }
+                else
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", (await response.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>()).SelectMany(field => field.Value));
                 }
             }
             catch (AccessTokenNotAvailableException exception)

@@ -99,6 +99,7 @@ public class RecordTime  : ComponentBase, IDisposable
         }
 
         recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/RecordTime/GetAsync?date={this.date}");
+        messageStyles = "visibility:hidden";
 
         recordTimeDTO.CurrentPage = "RecordTime";
 
@@ -202,6 +203,11 @@ public class RecordTime  : ComponentBase, IDisposable
         }
         builder.CloseElement();
 
+        builder.CloseElement();
+
+        builder.OpenElement(364, "div");
+        builder.AddAttribute(365, "style", messageStyles);
+        builder.AddContent(366, message);
         builder.CloseElement();
 
         if (!recordTimeDTO.DayCompleted)

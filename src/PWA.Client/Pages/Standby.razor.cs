@@ -153,6 +153,11 @@ namespace PWA.Client.Pages
             builder.CloseElement();
             builder.CloseElement();
 
+            builder.OpenElement(126, "div");
+            builder.AddAttribute(127, "style", messageStyles);
+            builder.AddContent(128, message);
+            builder.CloseElement();
+
             builder.AddMarkupContent(58, "\r\n    ");
             builder.OpenElement(59, "div");
             builder.AddAttribute(60, "class", "row");
@@ -283,6 +288,7 @@ namespace PWA.Client.Pages
                 }
             }
             recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>("/api/Standby/GetAsync?date=" + date);
+            messageStyles = "visibility:hidden";
             recordTimeDTO.CurrentPage = "standby";
             recordTimeDTO.FormId = formId;
         }
@@ -308,6 +314,11 @@ namespace PWA.Client.Pages
                     await LoadData();
                     StateHasChanged();
                     await RefreshTimeRecordList();
+                }
+                else
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", (await response.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>()).SelectMany(field => field.Value));
                 }
             }
             catch (AccessTokenNotAvailableException exception)

@@ -54,6 +54,11 @@ namespace PWA.Client.Shared
                 }
 
                 var response = await result.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
+                if (!result.IsSuccessStatusCode)
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", response.SelectMany(field => field.Value));
+                }
             }
             catch (AccessTokenNotAvailableException exception)
             {

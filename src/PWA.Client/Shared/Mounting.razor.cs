@@ -123,6 +123,11 @@ namespace PWA.Client.Shared
                 formBuilder.CloseElement();
             }));
             builder.CloseComponent();
+
+            builder.OpenElement(49, "div");
+            builder.AddAttribute(50, "style", messageStyles);
+            builder.AddContent(51, message);
+            builder.CloseElement();
         }
 
         protected override async Task OnInitializedAsync()
@@ -158,6 +163,11 @@ namespace PWA.Client.Shared
 
                 //Hantera felmeddelande
                 Dictionary<string, List<string>>? result = await response.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
+                if (!response.IsSuccessStatusCode)
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", result.SelectMany(field => field.Value));
+                }
             }
             catch (AccessTokenNotAvailableException exception)
             {

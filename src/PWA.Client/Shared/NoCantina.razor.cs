@@ -106,6 +106,11 @@ namespace PWA.Client.Shared
                 formBuilder.CloseElement();
             }));
             builder.CloseComponent();
+
+            builder.OpenElement(38, "div");
+            builder.AddAttribute(39, "style", messageStyles);
+            builder.AddContent(40, message);
+            builder.CloseElement();
         }
 
         protected override async Task OnInitializedAsync()
@@ -137,6 +142,11 @@ namespace PWA.Client.Shared
 
                 //Hantera felmeddelande
                 Dictionary<string, List<string>>? result = await response.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
+                if (!response.IsSuccessStatusCode)
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", result.SelectMany(field => field.Value));
+                }
             }
             catch (AccessTokenNotAvailableException exception)
             {

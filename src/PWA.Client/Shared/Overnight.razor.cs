@@ -79,6 +79,11 @@ namespace PWA.Client.Shared
                     dialogService.Close("UPDATED");                    
                 }
                 var dict = await response.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
+                if (!response.IsSuccessStatusCode)
+                {
+                    messageStyles = "color:red";
+                    message = string.Join(" ", dict.SelectMany(field => field.Value));
+                }
                 
 
             }
