@@ -593,7 +593,7 @@ public class RecordTime  : ComponentBase, IDisposable
             inputBuilder.AddAttribute(9, "disabled", isSubmitting);
         }
         inputBuilder.AddAttribute(10, "value", BindConverter.FormatValue(value, "HH:mm:ss", CultureInfo.InvariantCulture));
-        inputBuilder.AddAttribute(11, "onchange", EventCallback.Factory.CreateBinder(this, setter, value, "HH:mm:ss", CultureInfo.InvariantCulture));
+        inputBuilder.AddAttribute(11, "onchange", EventCallback.Factory.CreateBinder(this, (DateTimeOffset time) => setter(new DateTimeOffset(value.Date + time.TimeOfDay, value.Offset)), value, "HH:mm:ss", CultureInfo.InvariantCulture));
         inputBuilder.SetUpdatesAttributeName("value");
         inputBuilder.CloseElement();
     };

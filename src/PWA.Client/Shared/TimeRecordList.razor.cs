@@ -108,7 +108,7 @@ namespace PWA.Client.Shared
                     form.AddAttribute(15, "type", "time");
                     form.AddAttribute(16, "style", "font-size:20px;");
                     form.AddAttribute(17, "value", BindConverter.FormatValue(getValue(), "HH:mm:ss", CultureInfo.InvariantCulture));
-                    form.AddAttribute(18, "onchange", EventCallback.Factory.CreateBinder(this, setValue, getValue(), "HH:mm:ss", CultureInfo.InvariantCulture));
+                    form.AddAttribute(18, "onchange", EventCallback.Factory.CreateBinder(this, (DateTime value) => setValue(getValue().Date + value.TimeOfDay), getValue(), "HH:mm:ss", CultureInfo.InvariantCulture));
                     form.SetUpdatesAttributeName("value");
                     form.CloseElement();
                     if (!item.IsUserTimeApproved)
