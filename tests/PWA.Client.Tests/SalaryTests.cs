@@ -80,6 +80,21 @@ public class SalaryTests : PageTest
     }
 
     [Fact]
+    public async Task The_monthly_overview_without_a_month_is_the_current_month()
+    {
+        await SignIn();
+
+        // the /timerecordmonth route leaves the year and the month null
+        var page = Render<TimeRecordMonth>(parameters => parameters.Add(p => p.year, null).Add(p => p.month, null));
+
+        page.WaitForAssertion(() =>
+        {
+            Assert.Contains($"{(MonthName)DateTime.Today.Month} - {DateTime.Today.Year}", page.Markup);
+            Assert.Contains($"{DateTime.Today:dd}. {(MonthNameAbbr)DateTime.Today.Month} - {DateTime.Today.DayOfWeek}", page.Find("table").TextContent);
+        }, Wait);
+    }
+
+    [Fact]
     public async Task The_payroll_overview_links_each_report_to_its_details()
     {
         await SignIn();

@@ -62,6 +62,9 @@ namespace PWA.Client.Pages
 
         protected override async Task OnInitializedAsync()
         {
+            // The route without a year and month leaves them null: that is the current month
+            year ??= DateTime.Now.Year.ToString();
+            month ??= DateTime.Now.Month.ToString();
             await LoadData();
         }
 
