@@ -270,7 +270,7 @@ namespace PWA.Client.Pages
                 {
                     date = recordTimeDTO.DateActive.ToString("yyyy-MM-dd");
                 }
-                else if (date == null || date == DateTimeOffset.MinValue.ToString())
+                else if (string.IsNullOrEmpty(date) || date == DateTimeOffset.MinValue.ToString("yyyy-MM-dd"))
                 {
                     date = DateTimeOffset.Now.ToString("yyyy-MM-dd");
                 }

@@ -339,7 +339,7 @@ namespace PWA.Client.Pages
                 {
                     date = recordProjectTimeDTO.DateActive.ToString("yyyy-MM-dd");
                 }
-                else if (date == null || date == DateTimeOffset.MinValue.ToString())
+                else if (string.IsNullOrEmpty(date) || date == DateTimeOffset.MinValue.ToString("yyyy-MM-dd"))
                 {
                     date = DateTimeOffset.Now.ToString("yyyy-MM-dd");
                 }

@@ -75,7 +75,7 @@ namespace PWA.Client.Pages
                     longDate = salaryDTO.DateRequest.ToString("dddd, dd MMMM yyyy");
 
                 }
-                else if (date == null || date == DateTime.MinValue.ToString())
+                else if (string.IsNullOrEmpty(date) || date == DateTime.MinValue.ToString("yyyy-MM-dd"))
                 {
                     date = DateTime.Now.ToString("yyyy-MM-dd");   // Initialize the date field with today's date
                     longDate = DateTime.Now.ToString("dddd, dd MMMM yyyy"); 

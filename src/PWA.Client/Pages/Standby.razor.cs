@@ -282,7 +282,7 @@ namespace PWA.Client.Pages
                 {
                     date = recordTimeDTO.DateActive.ToString("yyyy-MM-dd");
                 }
-                else if (date == null || date == DateTime.MinValue.ToString())
+                else if (string.IsNullOrEmpty(date) || date == DateTime.MinValue.ToString("yyyy-MM-dd"))
                 {
                     date = DateTime.Now.ToString("yyyy-MM-dd");
                 }
