@@ -254,7 +254,7 @@ public class RecordTime  : ComponentBase, IDisposable
                         formBuilder.AddContent(2, TimeInput("DateStartFirstCustomer", "StartedAssignment", () => recordTimeDTO.DateStartFirstCustomer, value => recordTimeDTO.DateStartFirstCustomer = value, false));
                         if (recordTimeDTO.IsNotTaskTimeCompleted)
                         {
-                            formBuilder.AddMarkupContent(3, SaveButtonMarkup);
+                            formBuilder.AddMarkupContent(3, DisabledSaveButtonMarkup);
                             formBuilder.AddMarkupContent(4, CompleteLastTaskMarkup);
                         }
                         else
