@@ -600,7 +600,7 @@ public class RecordTime  : ComponentBase, IDisposable
 
     private void Open(string title, Type type, Dictionary<string, object> parameters, DialogOptions options) {  }
 
-    private void Close(dynamic result)
+    private async void Close(dynamic result)
     {
         if (result != null)
         {
@@ -610,7 +610,16 @@ public class RecordTime  : ComponentBase, IDisposable
 
                 NotificationService.Notify(message);
 
-                this.LoadData();
+                try
+                {
+                    await this.LoadData();
+                }
+                catch (Exception)
+                {
+                    messageStyles = "color:red";
+                    this.message = Lang["ErrorProcessingForm"];
+                    this.StateHasChanged();
+                }
             }
 
         }
