@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Forms;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Routing;
 using Microsoft.AspNetCore.Components.Web.Virtualization;
 using Microsoft.Extensions.Localization;
@@ -48,35 +49,35 @@ namespace PWA.Client.Shared
 
 
         #region Builder
-        protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", "container");
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "container");
 
-            __builder.OpenElement(2, "div");
-            __builder.AddAttribute(3, "class", "col-12 text-center");
+            builder.OpenElement(2, "div");
+            builder.AddAttribute(3, "class", "col-12 text-center");
             if (timeRecordListMonth?.Any() == true)
             {
-                __builder.OpenElement(4, "table");
-                __builder.AddAttribute(5, "class", "table table-bordered table-striped");
+                builder.OpenElement(4, "table");
+                builder.AddAttribute(5, "class", "table table-bordered table-striped");
 
-                __builder.OpenComponent<Virtualize<PWA.Shared.TimeRecordListMonthDTO>>(6);
-                __builder.AddAttribute(7, "Items", this.timeRecordListMonth);
-                __builder.AddAttribute(8, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment<PWA.Shared.TimeRecordListMonthDTO>)((PWA.Shared.TimeRecordListMonthDTO item) => (__builder2) => {
+                builder.OpenComponent<Virtualize<TimeRecordListMonthDTO>>(6);
+                builder.AddAttribute(7, "Items", this.timeRecordListMonth);
+                builder.AddAttribute(8, "ChildContent", (RenderFragment<TimeRecordListMonthDTO>)(item => rowBuilder => {
                     if (item.DayNumber == 1 || item.DateWorked.Day == 1)
                     {
-                        __builder2.OpenElement(9, "tr");
-                        __builder2.OpenElement(10, "td");
-                        __builder2.AddAttribute(11, "colspan", "2");
-                        __builder2.AddAttribute(12, "class", "text-left");
-                        __builder2.OpenElement(13, "span");
-                        __builder2.AddAttribute(14, "class", "font-weight-bold");
-                        __builder2.AddContent(15, Lang["Week"]);
-                        __builder2.AddContent(16, " ");
-                        __builder2.AddContent(17, item.WeekNumber);
-                        __builder2.CloseElement();
-                        __builder2.CloseElement();
-                        __builder2.CloseElement();
+                        rowBuilder.OpenElement(9, "tr");
+                        rowBuilder.OpenElement(10, "td");
+                        rowBuilder.AddAttribute(11, "colspan", "2");
+                        rowBuilder.AddAttribute(12, "class", "text-left");
+                        rowBuilder.OpenElement(13, "span");
+                        rowBuilder.AddAttribute(14, "class", "font-weight-bold");
+                        rowBuilder.AddContent(15, Lang["Week"]);
+                        rowBuilder.AddContent(16, " ");
+                        rowBuilder.AddContent(17, item.WeekNumber);
+                        rowBuilder.CloseElement();
+                        rowBuilder.CloseElement();
+                        rowBuilder.CloseElement();
                     }
 
                     var salaryLink = "salary/" + item.DateWorked.Date.ToString("yyyy-MM-dd") + "/1";
@@ -92,77 +93,77 @@ namespace PWA.Client.Shared
                     else if (item.TimeRecordId == 0)
                     { status = Lang["NotDeliveredTimesheet"]; color = "bg-danger"; }
 
-                    __builder2.OpenElement(18, "tr");
-                    __builder2.AddAttribute(19, "class", color);
-                    __builder2.OpenElement(20, "td");
-                    __builder2.AddAttribute(21, "class", "text-left"); 
+                    rowBuilder.OpenElement(18, "tr");
+                    rowBuilder.AddAttribute(19, "class", color);
+                    rowBuilder.OpenElement(20, "td");
+                    rowBuilder.AddAttribute(21, "class", "text-left"); 
                     if (item.TimeRecordId > 0)
                     {
-                        __builder2.OpenComponent<NavLink>(22);
-                        __builder2.AddAttribute(23, "class", "nav-link");
-                        __builder2.AddAttribute(24, "href", salaryLink);
-                        __builder2.AddAttribute(25, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
+                        rowBuilder.OpenComponent<NavLink>(22);
+                        rowBuilder.AddAttribute(23, "class", "nav-link");
+                        rowBuilder.AddAttribute(24, "href", salaryLink);
+                        rowBuilder.AddAttribute(25, "ChildContent", (RenderFragment)(linkBuilder =>
                         {
-                            __builder3.AddMarkupContent(26, "<span aria-hidden=\"true\"></span> ");
-                            __builder3.AddContent(27, currentDay);
+                            linkBuilder.AddMarkupContent(26, "<span aria-hidden=\"true\"></span> ");
+                            linkBuilder.AddContent(27, currentDay);
                         }
                         ));
-                        __builder2.CloseComponent();
+                        rowBuilder.CloseComponent();
                     }
                     else
                     {
-                        __builder2.OpenElement(28, "div");
-                        __builder2.AddAttribute(29, "class", "nav-link");
-                        __builder2.AddContent(30, currentDay);
-                        __builder2.CloseElement();
+                        rowBuilder.OpenElement(28, "div");
+                        rowBuilder.AddAttribute(29, "class", "nav-link");
+                        rowBuilder.AddContent(30, currentDay);
+                        rowBuilder.CloseElement();
                     }
-                    __builder2.CloseElement();
-                    __builder2.AddMarkupContent(31, "\r\n                            ");
-                    __builder2.OpenElement(32, "td");
-                    __builder2.AddAttribute(33, "class", "text-left"); 
+                    rowBuilder.CloseElement();
+                    rowBuilder.AddMarkupContent(31, "\r\n                            ");
+                    rowBuilder.OpenElement(32, "td");
+                    rowBuilder.AddAttribute(33, "class", "text-left"); 
                     if (item.TimeRecordId > 0)
                     {
-                        __builder2.OpenComponent<NavLink>(34);
-                        __builder2.AddAttribute(35, "class", "nav-link");
-                        __builder2.AddAttribute(36, "href", salaryLink);
-                        __builder2.AddAttribute(37, "ChildContent", (Microsoft.AspNetCore.Components.RenderFragment)((__builder3) =>
+                        rowBuilder.OpenComponent<NavLink>(34);
+                        rowBuilder.AddAttribute(35, "class", "nav-link");
+                        rowBuilder.AddAttribute(36, "href", salaryLink);
+                        rowBuilder.AddAttribute(37, "ChildContent", (RenderFragment)(linkBuilder =>
                         {
-                            __builder3.AddMarkupContent(38, "<span aria-hidden=\"true\"></span> ");
-                            __builder3.AddContent(39, status);
+                            linkBuilder.AddMarkupContent(38, "<span aria-hidden=\"true\"></span> ");
+                            linkBuilder.AddContent(39, status);
                         }
                         ));
-                        __builder2.CloseComponent();
+                        rowBuilder.CloseComponent();
                     }
                     else
                     {
-                        __builder2.OpenElement(40, "div");
-                        __builder2.AddAttribute(41, "class", "nav-link");
-                        __builder2.OpenElement(42, "span");
-                        __builder2.AddAttribute(43, "aria-hidden", "true");
-                        __builder2.AddContent(44, status);
-                        __builder2.CloseElement();
-                        __builder2.CloseElement();
+                        rowBuilder.OpenElement(40, "div");
+                        rowBuilder.AddAttribute(41, "class", "nav-link");
+                        rowBuilder.OpenElement(42, "span");
+                        rowBuilder.AddAttribute(43, "aria-hidden", "true");
+                        rowBuilder.AddContent(44, status);
+                        rowBuilder.CloseElement();
+                        rowBuilder.CloseElement();
                     }
-                    __builder2.CloseElement();
-                    __builder2.CloseElement();
+                    rowBuilder.CloseElement();
+                    rowBuilder.CloseElement();
                 }));
-                __builder.AddAttribute(45, "Placeholder", (Microsoft.AspNetCore.Components.RenderFragment<Microsoft.AspNetCore.Components.Web.Virtualization.PlaceholderContext>) ((Microsoft.AspNetCore.Components.Web.Virtualization.PlaceholderContext item) => (__builder2) => {
-                    __builder2.OpenElement(46, "tr");
-                    __builder2.OpenElement(47, "td");
-                    __builder2.OpenComponent<SpinKitFoldingCube>(48);
-                    __builder2.CloseComponent();
-                    __builder2.CloseElement();
-                    __builder2.CloseElement();
+                builder.AddAttribute(45, "Placeholder", (RenderFragment<PlaceholderContext>)(placeholder => rowBuilder => {
+                    rowBuilder.OpenElement(46, "tr");
+                    rowBuilder.OpenElement(47, "td");
+                    rowBuilder.OpenComponent<SpinKitFoldingCube>(48);
+                    rowBuilder.CloseComponent();
+                    rowBuilder.CloseElement();
+                    rowBuilder.CloseElement();
                 }));
-                __builder.CloseComponent();
+                builder.CloseComponent();
 
-                __builder.CloseElement();
+                builder.CloseElement();
             }
 
-            __builder.CloseElement();
-            __builder.CloseElement();
-        #endregion
+            builder.CloseElement();
+            builder.CloseElement();
         }
+        #endregion
 
 
 
