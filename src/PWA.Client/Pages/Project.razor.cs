@@ -186,121 +186,121 @@ namespace PWA.Client.Pages
 
         private RenderFragment StartTaskFormContent(EditContext context)
         {
-            return builder2 =>
+            return formBuilder =>
             {
-                builder2.OpenComponent<DataAnnotationsValidator>(49);
-                builder2.CloseComponent();
+                formBuilder.OpenComponent<DataAnnotationsValidator>(49);
+                formBuilder.CloseComponent();
 
-                builder2.OpenElement(51, "input");
-                builder2.AddAttribute(52, "type", "hidden");
-                builder2.AddAttribute(53, "value", BindConverter.FormatValue(recordProjectTimeDTO.DateActive));
-                builder2.AddAttribute(54, "onchange", EventCallback.Factory.CreateBinder(this, (DateTimeOffset value) => recordProjectTimeDTO.DateActive = value, recordProjectTimeDTO.DateActive));
-                builder2.SetUpdatesAttributeName("value");
-                builder2.CloseElement();
+                formBuilder.OpenElement(51, "input");
+                formBuilder.AddAttribute(52, "type", "hidden");
+                formBuilder.AddAttribute(53, "value", BindConverter.FormatValue(recordProjectTimeDTO.DateActive));
+                formBuilder.AddAttribute(54, "onchange", EventCallback.Factory.CreateBinder(this, (DateTimeOffset value) => recordProjectTimeDTO.DateActive = value, recordProjectTimeDTO.DateActive));
+                formBuilder.SetUpdatesAttributeName("value");
+                formBuilder.CloseElement();
 
-                builder2.OpenElement(56, "div");
-                builder2.AddAttribute(57, "class", "form-group text-center");
-                builder2.OpenElement(58, "div");
-                builder2.AddAttribute(59, "class", "row justify-content-center");
-                builder2.OpenElement(60, "div");
-                builder2.AddAttribute(61, "class", "col-lg-6");
-                builder2.OpenElement(62, "label");
-                builder2.AddAttribute(63, "class", "control-label");
-                builder2.AddAttribute(64, "for", "CustomerName");
-                builder2.AddContent(65, (string)Lang["CustomerName"]);
-                builder2.CloseElement();
+                formBuilder.OpenElement(56, "div");
+                formBuilder.AddAttribute(57, "class", "form-group text-center");
+                formBuilder.OpenElement(58, "div");
+                formBuilder.AddAttribute(59, "class", "row justify-content-center");
+                formBuilder.OpenElement(60, "div");
+                formBuilder.AddAttribute(61, "class", "col-lg-6");
+                formBuilder.OpenElement(62, "label");
+                formBuilder.AddAttribute(63, "class", "control-label");
+                formBuilder.AddAttribute(64, "for", "CustomerName");
+                formBuilder.AddContent(65, (string)Lang["CustomerName"]);
+                formBuilder.CloseElement();
 
-                builder2.OpenComponent<InputSelect<int>>(67);
-                builder2.AddAttribute(68, "class", "form-control w-lg-50 valid");
-                builder2.AddAttribute(69, "Value", recordProjectTimeDTO.ProjectTaskId);
-                builder2.AddAttribute(70, "ValueChanged", EventCallback.Factory.Create<int>(this, value => recordProjectTimeDTO.ProjectTaskId = value));
-                builder2.AddAttribute(71, "ValueExpression", (Expression<Func<int>>)(() => recordProjectTimeDTO.ProjectTaskId));
-                builder2.AddAttribute(72, "ChildContent", (RenderFragment)(builder3 =>
+                formBuilder.OpenComponent<InputSelect<int>>(67);
+                formBuilder.AddAttribute(68, "class", "form-control w-lg-50 valid");
+                formBuilder.AddAttribute(69, "Value", recordProjectTimeDTO.ProjectTaskId);
+                formBuilder.AddAttribute(70, "ValueChanged", EventCallback.Factory.Create<int>(this, value => recordProjectTimeDTO.ProjectTaskId = value));
+                formBuilder.AddAttribute(71, "ValueExpression", (Expression<Func<int>>)(() => recordProjectTimeDTO.ProjectTaskId));
+                formBuilder.AddAttribute(72, "ChildContent", (RenderFragment)(optionBuilder =>
                 {
                     if (recordProjectTimeDTO?.ProjectList != null)
                     {
                         foreach (var item in recordProjectTimeDTO.ProjectList)
                         {
-                            builder3.OpenElement(73, "option");
-                            builder3.AddAttribute(74, "value", item.ProjectTaskId);
-                            builder3.AddContent(75, item.CustomerName);
-                            builder3.AddContent(76, " - ");
-                            builder3.AddContent(77, item.ProjectName);
-                            builder3.AddContent(78, " - ");
-                            builder3.AddContent(79, item.TaskTitle);
-                            builder3.CloseElement();
+                            optionBuilder.OpenElement(73, "option");
+                            optionBuilder.AddAttribute(74, "value", item.ProjectTaskId);
+                            optionBuilder.AddContent(75, item.CustomerName);
+                            optionBuilder.AddContent(76, " - ");
+                            optionBuilder.AddContent(77, item.ProjectName);
+                            optionBuilder.AddContent(78, " - ");
+                            optionBuilder.AddContent(79, item.TaskTitle);
+                            optionBuilder.CloseElement();
                         }
                     }
                 }));
-                builder2.CloseComponent();
+                formBuilder.CloseComponent();
 
-                builder2.CloseElement();
-                builder2.CloseElement();
-                builder2.CloseElement();
+                formBuilder.CloseElement();
+                formBuilder.CloseElement();
+                formBuilder.CloseElement();
 
-                builder2.OpenElement(81, "div");
-                builder2.AddAttribute(82, "class", "form-group");
-                builder2.OpenElement(83, "button");
-                builder2.AddAttribute(84, "type", "submit");
-                builder2.AddAttribute(85, "class", "btn btn-sq-lg btn-primary");
-                builder2.AddMarkupContent(86, "<span class=\"oi oi-media-play\"></span><br>");
-                builder2.AddContent(87, (string)Lang["StartTask"]);
-                builder2.CloseElement();
-                builder2.CloseElement();
+                formBuilder.OpenElement(81, "div");
+                formBuilder.AddAttribute(82, "class", "form-group");
+                formBuilder.OpenElement(83, "button");
+                formBuilder.AddAttribute(84, "type", "submit");
+                formBuilder.AddAttribute(85, "class", "btn btn-sq-lg btn-primary");
+                formBuilder.AddMarkupContent(86, "<span class=\"oi oi-media-play\"></span><br>");
+                formBuilder.AddContent(87, (string)Lang["StartTask"]);
+                formBuilder.CloseElement();
+                formBuilder.CloseElement();
             };
         }
 
         private RenderFragment EndTaskFormContent(EditContext context)
         {
-            return builder2 =>
+            return formBuilder =>
             {
-                builder2.OpenComponent<DataAnnotationsValidator>(98);
-                builder2.CloseComponent();
+                formBuilder.OpenComponent<DataAnnotationsValidator>(98);
+                formBuilder.CloseComponent();
 
-                builder2.OpenElement(100, "input");
-                builder2.AddAttribute(101, "type", "hidden");
-                builder2.AddAttribute(102, "value", BindConverter.FormatValue(recordProjectTimeDTO.DateActive));
-                builder2.AddAttribute(103, "onchange", EventCallback.Factory.CreateBinder(this, (DateTimeOffset value) => recordProjectTimeDTO.DateActive = value, recordProjectTimeDTO.DateActive));
-                builder2.SetUpdatesAttributeName("value");
-                builder2.CloseElement();
+                formBuilder.OpenElement(100, "input");
+                formBuilder.AddAttribute(101, "type", "hidden");
+                formBuilder.AddAttribute(102, "value", BindConverter.FormatValue(recordProjectTimeDTO.DateActive));
+                formBuilder.AddAttribute(103, "onchange", EventCallback.Factory.CreateBinder(this, (DateTimeOffset value) => recordProjectTimeDTO.DateActive = value, recordProjectTimeDTO.DateActive));
+                formBuilder.SetUpdatesAttributeName("value");
+                formBuilder.CloseElement();
 
-                builder2.OpenElement(105, "div");
-                builder2.AddAttribute(106, "class", "text-center");
-                builder2.OpenElement(107, "div");
-                builder2.AddContent(108, recordProjectTimeDTO.ProjectTaskTimeDTO.CustomerName);
-                builder2.CloseElement();
-                builder2.OpenElement(110, "div");
-                builder2.AddContent(111, recordProjectTimeDTO.ProjectTaskTimeDTO.ProjectName);
-                builder2.AddContent(112, " - ");
-                builder2.AddContent(113, recordProjectTimeDTO.ProjectTaskTimeDTO.ProjectTaskTitle);
-                builder2.CloseElement();
-                builder2.CloseElement();
+                formBuilder.OpenElement(105, "div");
+                formBuilder.AddAttribute(106, "class", "text-center");
+                formBuilder.OpenElement(107, "div");
+                formBuilder.AddContent(108, recordProjectTimeDTO.ProjectTaskTimeDTO.CustomerName);
+                formBuilder.CloseElement();
+                formBuilder.OpenElement(110, "div");
+                formBuilder.AddContent(111, recordProjectTimeDTO.ProjectTaskTimeDTO.ProjectName);
+                formBuilder.AddContent(112, " - ");
+                formBuilder.AddContent(113, recordProjectTimeDTO.ProjectTaskTimeDTO.ProjectTaskTitle);
+                formBuilder.CloseElement();
+                formBuilder.CloseElement();
 
-                builder2.OpenElement(115, "div");
-                builder2.AddAttribute(116, "class", "form-group text-center");
-                builder2.OpenElement(117, "label");
-                builder2.AddAttribute(118, "class", "control-label");
-                builder2.AddAttribute(119, "for", "Comments");
-                builder2.AddContent(120, (string)Lang["Comment"]);
-                builder2.CloseElement();
-                builder2.OpenComponent<InputTextArea>(122);
-                builder2.AddAttribute(123, "class", "w-100 h-100");
-                builder2.AddAttribute(124, "rows", "5");
-                builder2.AddAttribute(125, "Value", recordProjectTimeDTO.ProjectTaskTimeDTO.Comments);
-                builder2.AddAttribute(126, "ValueChanged", EventCallback.Factory.Create<string>(this, value => recordProjectTimeDTO.ProjectTaskTimeDTO.Comments = value));
-                builder2.AddAttribute(127, "ValueExpression", (Expression<Func<string>>)(() => recordProjectTimeDTO.ProjectTaskTimeDTO.Comments));
-                builder2.CloseComponent();
-                builder2.CloseElement();
+                formBuilder.OpenElement(115, "div");
+                formBuilder.AddAttribute(116, "class", "form-group text-center");
+                formBuilder.OpenElement(117, "label");
+                formBuilder.AddAttribute(118, "class", "control-label");
+                formBuilder.AddAttribute(119, "for", "Comments");
+                formBuilder.AddContent(120, (string)Lang["Comment"]);
+                formBuilder.CloseElement();
+                formBuilder.OpenComponent<InputTextArea>(122);
+                formBuilder.AddAttribute(123, "class", "w-100 h-100");
+                formBuilder.AddAttribute(124, "rows", "5");
+                formBuilder.AddAttribute(125, "Value", recordProjectTimeDTO.ProjectTaskTimeDTO.Comments);
+                formBuilder.AddAttribute(126, "ValueChanged", EventCallback.Factory.Create<string>(this, value => recordProjectTimeDTO.ProjectTaskTimeDTO.Comments = value));
+                formBuilder.AddAttribute(127, "ValueExpression", (Expression<Func<string>>)(() => recordProjectTimeDTO.ProjectTaskTimeDTO.Comments));
+                formBuilder.CloseComponent();
+                formBuilder.CloseElement();
 
-                builder2.OpenElement(129, "div");
-                builder2.AddAttribute(130, "class", "form-group");
-                builder2.OpenElement(131, "button");
-                builder2.AddAttribute(132, "type", "submit");
-                builder2.AddAttribute(133, "class", "btn btn-sq-lg btn-primary");
-                builder2.AddMarkupContent(134, "<span class=\"oi oi-media-stop\"></span><br>");
-                builder2.AddContent(135, (string)Lang["EndTask"]);
-                builder2.CloseElement();
-                builder2.CloseElement();
+                formBuilder.OpenElement(129, "div");
+                formBuilder.AddAttribute(130, "class", "form-group");
+                formBuilder.OpenElement(131, "button");
+                formBuilder.AddAttribute(132, "type", "submit");
+                formBuilder.AddAttribute(133, "class", "btn btn-sq-lg btn-primary");
+                formBuilder.AddMarkupContent(134, "<span class=\"oi oi-media-stop\"></span><br>");
+                formBuilder.AddContent(135, (string)Lang["EndTask"]);
+                formBuilder.CloseElement();
+                formBuilder.CloseElement();
             };
         }
 
