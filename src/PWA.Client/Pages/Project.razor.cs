@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Localization;
 using Microsoft.AspNetCore.Authorization;
 using Radzen;
-using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Forms;
@@ -390,11 +389,11 @@ namespace PWA.Client.Pages
         {
             try
             {
-                var _recordProjectTimeDTO = (RecordTimeDTO)editContext.Model;
-                _recordProjectTimeDTO.CurrentPage = "project";
-                _recordProjectTimeDTO.FormId = "standbyWeek";
+                var recordTimeDTO = (RecordTimeDTO)editContext.Model;
+                recordTimeDTO.CurrentPage = "project";
+                recordTimeDTO.FormId = "standbyWeek";
 
-                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostAddStandbyWeekAsync", _recordProjectTimeDTO);
+                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostAddStandbyWeekAsync", recordTimeDTO);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -430,9 +429,9 @@ namespace PWA.Client.Pages
         {
             try
             {
-                var _recordProjectTimeDTO = (RecordTimeDTO)editContext.Model;
-                _recordProjectTimeDTO.DateStartString = _recordProjectTimeDTO.DateStart.ToString();
-                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateStartAsync", _recordProjectTimeDTO);
+                var recordTimeDTO = (RecordTimeDTO)editContext.Model;
+                recordTimeDTO.DateStartString = recordTimeDTO.DateStart.ToString();
+                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateStartAsync", recordTimeDTO);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -462,10 +461,10 @@ namespace PWA.Client.Pages
         {
             try
             {
-                var _recordProjectTimeDTO = (RecordTimeDTO)editContext.Model;
-                _recordProjectTimeDTO.DateStartFirstCustomerString = _recordProjectTimeDTO.DateStartFirstCustomer.ToString();
+                var recordTimeDTO = (RecordTimeDTO)editContext.Model;
+                recordTimeDTO.DateStartFirstCustomerString = recordTimeDTO.DateStartFirstCustomer.ToString();
 
-                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateStartFirstCustomerAsync", _recordProjectTimeDTO);
+                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateStartFirstCustomerAsync", recordTimeDTO);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -495,10 +494,10 @@ namespace PWA.Client.Pages
         {
             try
             {
-                var _recordProjectTimeDTO = (RecordTimeDTO)editContext.Model;
-                _recordProjectTimeDTO.DateEndLastCustomerString = _recordProjectTimeDTO.DateEndLastCustomer.ToString();
+                var recordTimeDTO = (RecordTimeDTO)editContext.Model;
+                recordTimeDTO.DateEndLastCustomerString = recordTimeDTO.DateEndLastCustomer.ToString();
 
-                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateEndLastCustomerAsync", _recordProjectTimeDTO);
+                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateEndLastCustomerAsync", recordTimeDTO);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -528,10 +527,10 @@ namespace PWA.Client.Pages
         {
             try
             {
-                var _recordProjectTimeDTO = (RecordTimeDTO)editContext.Model;
-                _recordProjectTimeDTO.DateCompletedString = _recordProjectTimeDTO.DateCompleted.ToString();
+                var recordTimeDTO = (RecordTimeDTO)editContext.Model;
+                recordTimeDTO.DateCompletedString = recordTimeDTO.DateCompleted.ToString();
 
-                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateCompletedAsync", _recordProjectTimeDTO);
+                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostDateCompletedAsync", recordTimeDTO);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -560,9 +559,9 @@ namespace PWA.Client.Pages
         {
             try
             {
-                var _recordProjectTimeDTO = (RecordTimeDTO)editContext.Model;
+                var recordTimeDTO = (RecordTimeDTO)editContext.Model;
 
-                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostApproveDayAsync", _recordProjectTimeDTO);
+                var response = await Http.PostAsJsonAsync<RecordTimeDTO>("/api/Project/PostApproveDayAsync", recordTimeDTO);
 
                 if (response.IsSuccessStatusCode)
                 {
