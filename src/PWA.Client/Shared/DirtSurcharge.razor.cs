@@ -46,18 +46,18 @@ namespace PWA.Client.Shared
                 newModel.FormId = "frmDirtSurcharge";
                 editContext.Validate();
 
-                var result = await Http.PostAsJsonAsync("/api/RecordTime/PostAddDirtSurchargeDetailsAsync", newModel);
+                var response = await Http.PostAsJsonAsync("/api/RecordTime/PostAddDirtSurchargeDetailsAsync", newModel);
 
-                if (result.IsSuccessStatusCode)
+                if (response.IsSuccessStatusCode)
                 {
                     dialogService.Close("UPDATED");
                 }
 
-                var response = await result.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
-                if (!result.IsSuccessStatusCode)
+                var errors = await response.Content.ReadFromJsonAsync<Dictionary<string, List<string>>>();
+                if (!response.IsSuccessStatusCode)
                 {
                     messageStyles = "color:red";
-                    message = string.Join(" ", response.SelectMany(field => field.Value));
+                    message = string.Join(" ", errors.SelectMany(field => field.Value));
                 }
             }
             catch (AccessTokenNotAvailableException exception)
@@ -72,10 +72,9 @@ namespace PWA.Client.Shared
         }
         private void SetTimeRecordDetailsTime(string value) 
         {
-            var result = TimeSpan.TryParse(value, out var NewDirtSurchargeTime);
-            if (result)
+            if (TimeSpan.TryParse(value, out var newDirtSurchargeTime))
             {
-                recordTimeDTO.DirtSurchargeTime = NewDirtSurchargeTime; 
+                recordTimeDTO.DirtSurchargeTime = newDirtSurchargeTime; 
             }
         }
     }
