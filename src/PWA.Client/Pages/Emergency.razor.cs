@@ -331,10 +331,10 @@ namespace PWA.Client.Pages
 
         private void SetTimeRecordDetailsTime(string value)
         {
-            TimeSpan retVal;
-            if (TimeSpan.TryParse(value, out retVal))
+            TimeSpan timeRecordDetailsTime;
+            if (TimeSpan.TryParse(value, out timeRecordDetailsTime))
             {
-                recordTimeDTO.TimeRecordDetailsTime = retVal;
+                recordTimeDTO.TimeRecordDetailsTime = timeRecordDetailsTime;
             }
         }
 

@@ -363,9 +363,9 @@ namespace PWA.Client.Pages
 
         private void SetTimeRecordDetailsTime(string value)
         {
-            if (TimeSpan.TryParse(value, out var cValue))
+            if (TimeSpan.TryParse(value, out var timeRecordDetailsTime))
             {
-                recordTimeDTO.TimeRecordDetailsTime = cValue;
+                recordTimeDTO.TimeRecordDetailsTime = timeRecordDetailsTime;
             }
         }
 

@@ -44,7 +44,7 @@ namespace PWA.Client.Shared
         private string formId = string.Empty;
         private List<ProjectTaskTimeDTO> projectTaskTimeList;
 
-        private ProjectTaskTimeDTO timeRecordListDTO = new ProjectTaskTimeDTO();
+        private ProjectTaskTimeDTO projectTaskTimeDTO = new ProjectTaskTimeDTO();
 
         /// <summary>
         /// On initialized
@@ -81,10 +81,10 @@ namespace PWA.Client.Shared
         {
             try
             {
-                ProjectTaskTimeDTO recordListDTO = (ProjectTaskTimeDTO)editContext.Model;
-                recordListDTO.DateStartedString = recordListDTO.DateStarted.ToString();
+                ProjectTaskTimeDTO projectTaskTimeDTO = (ProjectTaskTimeDTO)editContext.Model;
+                projectTaskTimeDTO.DateStartedString = projectTaskTimeDTO.DateStarted.ToString();
 
-                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateStartAsync", recordListDTO);
+                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateStartAsync", projectTaskTimeDTO);
                 if (response.IsSuccessStatusCode)
                 {                 
                     await LoadData();
@@ -116,9 +116,9 @@ namespace PWA.Client.Shared
         {
             try
             {
-                ProjectTaskTimeDTO recordListDTO = (ProjectTaskTimeDTO)editContext.Model;
+                ProjectTaskTimeDTO projectTaskTimeDTO = (ProjectTaskTimeDTO)editContext.Model;
 
-                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateStartFirstCustomerAsync", recordListDTO);
+                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateStartFirstCustomerAsync", projectTaskTimeDTO);
                 if (response.IsSuccessStatusCode)
                 {
                     await LoadData();
@@ -149,9 +149,9 @@ namespace PWA.Client.Shared
         {
             try
             {
-                ProjectTaskTimeDTO recordListDTO = (ProjectTaskTimeDTO)editContext.Model;
+                ProjectTaskTimeDTO projectTaskTimeDTO = (ProjectTaskTimeDTO)editContext.Model;
 
-                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateEndLastCustomerAsync", recordListDTO);
+                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateEndLastCustomerAsync", projectTaskTimeDTO);
                 if (response.IsSuccessStatusCode)
                 {
                     await LoadData();
@@ -182,9 +182,9 @@ namespace PWA.Client.Shared
         {
             try
             {
-                ProjectTaskTimeDTO recordListDTO = (ProjectTaskTimeDTO)editContext.Model;
+                ProjectTaskTimeDTO projectTaskTimeDTO = (ProjectTaskTimeDTO)editContext.Model;
 
-                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateCompletedAsync", recordListDTO);
+                var response = await Http.PostAsJsonAsync($"/api/TimeRecordList/PostDateCompletedAsync", projectTaskTimeDTO);
                 if (response.IsSuccessStatusCode)
                 {
                     await LoadData();
