@@ -837,7 +837,7 @@ public class RecordTime  : ComponentBase, IDisposable
 
             RecordTimeDTO model = ((RecordTimeDTO)editContext.Model);
 
-            model.TimeRecordDetailsTimeString = ((RecordTimeDTO)editContext.Model).TimeRecordDetailsTime.ToString();
+            model.TimeRecordDetailsTimeString = model.TimeRecordDetailsTime.ToString();
 
             var response = await Http.PostAsJsonAsync("/api/RecordTime/PostAddMountingDetailsAsync", model);
 
@@ -871,7 +871,7 @@ public class RecordTime  : ComponentBase, IDisposable
 
             RecordTimeDTO model = ((RecordTimeDTO)editContext.Model);
 
-            model.TimeRecordDetailsTimeString = ((RecordTimeDTO)editContext.Model).TimeRecordDetailsTime.ToString();
+            model.TimeRecordDetailsTimeString = model.TimeRecordDetailsTime.ToString();
 
             var response = await Http.PostAsJsonAsync("/api/RecordTime/PostAddDirtSurchargeDetailsAsync", model);
 
@@ -916,7 +916,7 @@ public class RecordTime  : ComponentBase, IDisposable
             this.recordTimeDTO.FormId = this.formId;
             RecordTimeDTO recordTimeDTO = ((RecordTimeDTO)editContext.Model);
 
-            recordTimeDTO.DateStartString = ((RecordTimeDTO)editContext.Model).DateStart.ToString();
+            recordTimeDTO.DateStartString = recordTimeDTO.DateStart.ToString();
 
             var response = await Http.PostAsJsonAsync("/api/RecordTime/PostDateStartAsync", recordTimeDTO);
 
@@ -956,7 +956,7 @@ public class RecordTime  : ComponentBase, IDisposable
             this.recordTimeDTO.FormId = this.formId;
             RecordTimeDTO recordTimeDTO = ((RecordTimeDTO)editContext.Model);
 
-            recordTimeDTO.DateStartFirstCustomerString = ((RecordTimeDTO)editContext.Model).DateStartFirstCustomer.ToString();
+            recordTimeDTO.DateStartFirstCustomerString = recordTimeDTO.DateStartFirstCustomer.ToString();
 
             var response = await Http.PostAsJsonAsync("/api/RecordTime/PostDateStartFirstCustomerAsync", recordTimeDTO);
 
@@ -1001,7 +1001,7 @@ public class RecordTime  : ComponentBase, IDisposable
             this.recordTimeDTO.FormId = this.formId;
             RecordTimeDTO recordTimeDTO = ((RecordTimeDTO)editContext.Model);
 
-            recordTimeDTO.DateEndLastCustomerString = ((RecordTimeDTO)editContext.Model).DateEndLastCustomer.ToString();
+            recordTimeDTO.DateEndLastCustomerString = recordTimeDTO.DateEndLastCustomer.ToString();
 
             var response = await Http.PostAsJsonAsync("/api/RecordTime/PostDateEndLastCustomerAsync", recordTimeDTO);
 
@@ -1040,7 +1040,7 @@ public class RecordTime  : ComponentBase, IDisposable
             this.recordTimeDTO.FormId = this.formId;
             RecordTimeDTO recordTimeDTO = ((RecordTimeDTO)editContext.Model);
 
-            recordTimeDTO.DateCompletedString = ((RecordTimeDTO)editContext.Model).DateCompleted.ToString();
+            recordTimeDTO.DateCompletedString = recordTimeDTO.DateCompleted.ToString();
 
             var response = await Http.PostAsJsonAsync("/api/RecordTime/PostDateCompletedAsync", recordTimeDTO);
 
