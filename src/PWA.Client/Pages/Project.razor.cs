@@ -73,10 +73,8 @@ namespace PWA.Client.Pages
 
         protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            MonthName monthName = (MonthName)recordProjectTimeDTO.DateActive.Month;
-            string month = monthName.ToString();
-            WeekDays weekDay = (WeekDays)recordProjectTimeDTO.DateActive.DayOfWeek;
-            string day = weekDay.ToString();
+            string month = ((MonthName)recordProjectTimeDTO.DateActive.Month).ToString();
+            string day = ((WeekDays)recordProjectTimeDTO.DateActive.DayOfWeek).ToString();
             string dateText = day + " " + recordProjectTimeDTO.DateActive.Day.ToString() + ". " + month + " " + recordProjectTimeDTO.DateActive.Year.ToString();
 
             builder.OpenElement(0, "div");

@@ -147,10 +147,8 @@ public class RecordTime  : ComponentBase, IDisposable
     {
         get
         {
-            MonthName month = (MonthName)recordTimeDTO.DateActive.Month;
-            String monthString = month.ToString();
-            WeekDays d = (WeekDays)recordTimeDTO.DateActive.DayOfWeek;
-            String dayName = d.ToString();
+            String monthString = ((MonthName)recordTimeDTO.DateActive.Month).ToString();
+            String dayName = ((WeekDays)recordTimeDTO.DateActive.DayOfWeek).ToString();
 
             return dayName + " " + recordTimeDTO.DateActive.Day + ". " + monthString + " " + recordTimeDTO.DateActive.Year;
         }
