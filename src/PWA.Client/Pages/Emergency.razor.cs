@@ -276,8 +276,7 @@ namespace PWA.Client.Pages
                 }
             }
 
-            var result = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/Emergency/GetAsync?date={date}");
-            recordTimeDTO = result;
+            recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/Emergency/GetAsync?date={date}");
             messageStyles = "visibility:hidden";
             recordTimeDTO.CurrentPage = "emergency";
         }

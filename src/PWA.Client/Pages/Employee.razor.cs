@@ -43,8 +43,7 @@ namespace PWA.Client.Pages
 
         protected override async Task OnInitializedAsync()
         {
-            var result = await Http.GetFromJsonAsync<List<PWA.Shared.EmployeeDTO>>($"api/Employees/GetEmployeesAsync");
-            employees = result;
+            employees = await Http.GetFromJsonAsync<List<EmployeeDTO>>($"api/Employees/GetEmployeesAsync");
         }
     }
 

@@ -81,8 +81,7 @@ namespace PWA.Client.Pages
                     longDate = DateTime.Now.ToString("dddd, dd MMMM yyyy"); 
                 }
             }
-            SalaryDTO data = await Http.GetFromJsonAsync<SalaryDTO>("api/Salary/GetAsync?date=" + date);
-            salaryDTO = data;
+            salaryDTO = await Http.GetFromJsonAsync<SalaryDTO>("api/Salary/GetAsync?date=" + date);
             await RefreshSallarySummary();
         }
         private async Task RefreshSallarySummary()

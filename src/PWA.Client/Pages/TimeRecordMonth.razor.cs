@@ -75,9 +75,7 @@ namespace PWA.Client.Pages
 
         private async Task LoadData()
         {
-            var response = await Http.GetFromJsonAsync<TimeRecordMonthDTO>($"api/TimeRecordMonth/GetAsync?year={year}&month={month}");
-
-            timeRecordMonthDTO = response;
+            timeRecordMonthDTO = await Http.GetFromJsonAsync<TimeRecordMonthDTO>($"api/TimeRecordMonth/GetAsync?year={year}&month={month}");
             StateHasChanged();
         }
 

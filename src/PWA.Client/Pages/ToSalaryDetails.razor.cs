@@ -48,9 +48,7 @@ namespace PWA.Client.Pages
 
         private async Task LoadData()
         {
-            var response = await Http.GetFromJsonAsync<ToSalaryDetailsDTO>($"api/ToSalaryDetails/GetAsync?salaryReportId={salaryReportId}");
-
-            toSalaryDetailsDTO = response;
+            toSalaryDetailsDTO = await Http.GetFromJsonAsync<ToSalaryDetailsDTO>($"api/ToSalaryDetails/GetAsync?salaryReportId={salaryReportId}");
             StateHasChanged();
             await RefreshSallarySummary();
         }

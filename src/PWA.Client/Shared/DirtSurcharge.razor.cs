@@ -31,8 +31,7 @@ namespace PWA.Client.Shared
 
         protected override async Task OnInitializedAsync()
         {
-            var result = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/RecordTime/GetAsync?timeRecordId={TimeRecordId.ToString()}");
-            recordTimeDTO = result;
+            recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/RecordTime/GetAsync?timeRecordId={TimeRecordId.ToString()}");
         }
 
         private async Task HandleValidSubmitAddDirtSurchargeDetails(EditContext editContext)

@@ -115,8 +115,7 @@ namespace PWA.Client.Shared
 
         protected override async Task OnInitializedAsync()
         {
-            RecordTimeDTO? _recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>("/api/RecordTime/GetAsync?timeRecordId=" + TimeRecordId.ToString());
-            recordTimeDTO = _recordTimeDTO;
+            recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>("/api/RecordTime/GetAsync?timeRecordId=" + TimeRecordId.ToString());
         }
 
         async Task HandleValidSubmitAddCantinaDetails(EditContext editContext)

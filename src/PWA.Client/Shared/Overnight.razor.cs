@@ -55,8 +55,7 @@ namespace PWA.Client.Shared
         /// <returns></returns>
         protected override async Task OnInitializedAsync()
         {
-            RecordTimeDTO recordTimeDTOApi = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/RecordTime/GetAsync?timeRecordId=" + TimeRecordId);
-            recordTimeDTO = recordTimeDTOApi;
+            recordTimeDTO = await Http.GetFromJsonAsync<RecordTimeDTO>($"/api/RecordTime/GetAsync?timeRecordId=" + TimeRecordId);
         }
 
         /// <summary>

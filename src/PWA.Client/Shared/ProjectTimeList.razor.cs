@@ -66,8 +66,7 @@ namespace PWA.Client.Shared
         /// <returns></returns>
         async Task LoadData()
         {
-            List<ProjectTaskTimeDTO> apiResponse = await Http.GetFromJsonAsync<List<ProjectTaskTimeDTO>>($"api/TaskTimeRecordList/GetAsync");
-            projectTaskTimeList = apiResponse;
+            projectTaskTimeList = await Http.GetFromJsonAsync<List<ProjectTaskTimeDTO>>($"api/TaskTimeRecordList/GetAsync");
 
             StateHasChanged();
         }

@@ -137,8 +137,7 @@ namespace PWA.Client.Shared
 
         private async Task LoadData()
         {
-            var newtimeRecords = await Http.GetFromJsonAsync<List<TimeRecordListDTO>>("api/TimeRecordList/GetAsync?type=" + timeRecordType + "&date=" + dateRequest.ToString());
-            timeRecords = newtimeRecords;
+            timeRecords = await Http.GetFromJsonAsync<List<TimeRecordListDTO>>("api/TimeRecordList/GetAsync?type=" + timeRecordType + "&date=" + dateRequest);
             this.StateHasChanged();
         }
 
