@@ -336,7 +336,7 @@ public class RecordTime  : ComponentBase, IDisposable
             builder.CloseElement();
         }
 
-        if (recordTimeDTO.TimeRecordId == 0 && recordTimeDTO.DayNumber > 0 && recordTimeDTO.DayNumber < 6)
+        if (recordTimeDTO.TimeRecordId == 0 && recordTimeDTO.DayNumber > (int)DayOfWeek.Sunday && recordTimeDTO.DayNumber < (int)DayOfWeek.Saturday)
         {
             builder.OpenElement(222, "div");
             builder.AddAttribute(223, "class", "row");
@@ -365,7 +365,7 @@ public class RecordTime  : ComponentBase, IDisposable
 
         if (recordTimeDTO != null)
         {
-            if (recordTimeDTO.IsAbsence && recordTimeDTO.AbsenceTimeRecordDetailId == 0 && recordTimeDTO.IsUserTimeApproved && recordTimeDTO.DayNumber > 0 && recordTimeDTO.DayNumber < 6)
+            if (recordTimeDTO.IsAbsence && recordTimeDTO.AbsenceTimeRecordDetailId == 0 && recordTimeDTO.IsUserTimeApproved && recordTimeDTO.DayNumber > (int)DayOfWeek.Sunday && recordTimeDTO.DayNumber < (int)DayOfWeek.Saturday)
             {
                 builder.OpenElement(241, "div");
                 builder.AddAttribute(242, "class", "row");

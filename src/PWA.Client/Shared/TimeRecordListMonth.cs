@@ -64,7 +64,7 @@ namespace PWA.Client.Shared
                 builder.OpenComponent<Virtualize<TimeRecordListMonthDTO>>(6);
                 builder.AddAttribute(7, "Items", this.timeRecordListMonth);
                 builder.AddAttribute(8, "ChildContent", (RenderFragment<TimeRecordListMonthDTO>)(item => rowBuilder => {
-                    if (item.DayNumber == 1 || item.DateWorked.Day == 1)
+                    if (item.DayNumber == (int)DayOfWeek.Monday || item.DateWorked.Day == 1)
                     {
                         rowBuilder.OpenElement(9, "tr");
                         rowBuilder.OpenElement(10, "td");
@@ -88,7 +88,7 @@ namespace PWA.Client.Shared
 
                     if (item.IsApproved) { status = Lang["ApprovedByManager"]; color = "bg-success"; }
                     else if (item.IsCommitted || (item.IsStandbyWeek && !item.IsApproved)) { status = Lang["DeliveredTimesheetAwaitingApproval"]; color = "bg-warning"; }
-                    else if ((item.DayNumber == 6 || item.DayNumber == 0) & item.TimeRecordId == 0)
+                    else if ((item.DayNumber == (int)DayOfWeek.Saturday || item.DayNumber == (int)DayOfWeek.Sunday) & item.TimeRecordId == 0)
                     { status = Lang["NotDeliveredTimesheetWeekend"]; color = "bg-light"; }
                     else if (item.TimeRecordId == 0)
                     { status = Lang["NotDeliveredTimesheet"]; color = "bg-danger"; }
