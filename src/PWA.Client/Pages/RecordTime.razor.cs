@@ -88,7 +88,7 @@ public class RecordTime  : ComponentBase, IDisposable
     {
         if(String.IsNullOrEmpty(this.date) || this.date == DateTimeOffset.MinValue.ToString("yyyy-MM-dd"))
         {
-            if(recordTimeDTO.DateActive > DateTimeOffset.MinValue  && recordTimeDTO.DateActive > DateTimeOffset.MinValue)
+            if(recordTimeDTO.DateActive > DateTimeOffset.MinValue)
             { 
                 this.date = recordTimeDTO.DateActive.ToString("yyyy-MM-dd");
             }

@@ -153,7 +153,7 @@ namespace PWA.Client.Shared
                     await LoadData();
                     this.StateHasChanged();
                     var notificationMessage = new NotificationMessage
-                    { Severity = NotificationSeverity.Success, Summary = @Lang["Updated"], Detail = @Lang["StartHomeChanged"], Duration = 2000 };
+                    { Severity = NotificationSeverity.Success, Summary = Lang["Updated"], Detail = Lang["StartHomeChanged"], Duration = 2000 };
                     NotificationService.Notify(notificationMessage);
                 }
             }
@@ -175,7 +175,7 @@ namespace PWA.Client.Shared
                     await LoadData();
                     this.StateHasChanged();
                     var notificationMessage = new NotificationMessage
-                    { Severity = NotificationSeverity.Success, Summary = @Lang["Updated"], Detail = @Lang["StartAssignmentChanged"], Duration = 2000 };
+                    { Severity = NotificationSeverity.Success, Summary = Lang["Updated"], Detail = Lang["StartAssignmentChanged"], Duration = 2000 };
                     NotificationService.Notify(notificationMessage);
                 }
             }
@@ -197,7 +197,7 @@ namespace PWA.Client.Shared
                     await LoadData();
                     this.StateHasChanged();
                     var notificationMessage = new NotificationMessage
-                    { Severity = NotificationSeverity.Success, Summary = @Lang["Updated"], Detail = @Lang["EndAssignmentChanged"], Duration = 2000 };
+                    { Severity = NotificationSeverity.Success, Summary = Lang["Updated"], Detail = Lang["EndAssignmentChanged"], Duration = 2000 };
                     NotificationService.Notify(notificationMessage);
                 }
             }
@@ -219,7 +219,7 @@ namespace PWA.Client.Shared
                     await LoadData();
                     this.StateHasChanged();
                     var notificationMessage = new NotificationMessage
-                    { Severity = NotificationSeverity.Success, Summary = @Lang["Updated"], Detail = @Lang["EndHomeChanged"], Duration = 2000 };
+                    { Severity = NotificationSeverity.Success, Summary = Lang["Updated"], Detail = Lang["EndHomeChanged"], Duration = 2000 };
                     NotificationService.Notify(notificationMessage);
                 }
             }
