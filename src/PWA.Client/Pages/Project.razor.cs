@@ -93,7 +93,7 @@ namespace PWA.Client.Pages
 
             builder.OpenElement(10, "div");
             builder.AddAttribute(11, "class", "col-2 text-left");
-            builder.AddContent(12, (string)Lang["Week"]);
+            builder.AddContent(12, Lang["Week"]);
             builder.AddContent(13, " ");
             builder.AddContent(14, recordProjectTimeDTO.WeekNumber);
             builder.CloseElement();
@@ -106,7 +106,7 @@ namespace PWA.Client.Pages
 
             builder.OpenElement(21, "div");
             builder.AddAttribute(22, "class", "col-2 text-right");
-            builder.AddContent(23, (string)Lang["Now"]);
+            builder.AddContent(23, Lang["Now"]);
             builder.AddContent(24, " ");
             builder.AddContent(25, recordProjectTimeDTO.DateActive.ToString("HH:mm"));
             builder.CloseElement();
@@ -129,7 +129,7 @@ namespace PWA.Client.Pages
             builder.OpenElement(35, "div");
             builder.AddAttribute(36, "class", "text-center col-12");
             builder.OpenElement(37, "h1");
-            builder.AddContent(38, (string)Lang["Project"]);
+            builder.AddContent(38, Lang["Project"]);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -204,7 +204,7 @@ namespace PWA.Client.Pages
                 formBuilder.OpenElement(62, "label");
                 formBuilder.AddAttribute(63, "class", "control-label");
                 formBuilder.AddAttribute(64, "for", "CustomerName");
-                formBuilder.AddContent(65, (string)Lang["CustomerName"]);
+                formBuilder.AddContent(65, Lang["CustomerName"]);
                 formBuilder.CloseElement();
 
                 formBuilder.OpenComponent<InputSelect<int>>(67);
@@ -241,7 +241,7 @@ namespace PWA.Client.Pages
                 formBuilder.AddAttribute(84, "type", "submit");
                 formBuilder.AddAttribute(85, "class", "btn btn-sq-lg btn-primary");
                 formBuilder.AddMarkupContent(86, "<span class=\"oi oi-media-play\"></span><br>");
-                formBuilder.AddContent(87, (string)Lang["StartTask"]);
+                formBuilder.AddContent(87, Lang["StartTask"]);
                 formBuilder.CloseElement();
                 formBuilder.CloseElement();
             };
@@ -278,7 +278,7 @@ namespace PWA.Client.Pages
                 formBuilder.OpenElement(117, "label");
                 formBuilder.AddAttribute(118, "class", "control-label");
                 formBuilder.AddAttribute(119, "for", "Comments");
-                formBuilder.AddContent(120, (string)Lang["Comment"]);
+                formBuilder.AddContent(120, Lang["Comment"]);
                 formBuilder.CloseElement();
                 formBuilder.OpenComponent<InputTextArea>(122);
                 formBuilder.AddAttribute(123, "class", "w-100 h-100");
@@ -295,7 +295,7 @@ namespace PWA.Client.Pages
                 formBuilder.AddAttribute(132, "type", "submit");
                 formBuilder.AddAttribute(133, "class", "btn btn-sq-lg btn-primary");
                 formBuilder.AddMarkupContent(134, "<span class=\"oi oi-media-stop\"></span><br>");
-                formBuilder.AddContent(135, (string)Lang["EndTask"]);
+                formBuilder.AddContent(135, Lang["EndTask"]);
                 formBuilder.CloseElement();
                 formBuilder.CloseElement();
             };

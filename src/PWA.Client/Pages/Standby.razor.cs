@@ -78,7 +78,7 @@ namespace PWA.Client.Pages
             builder.AddMarkupContent(9, "\r\n        ");
             builder.OpenElement(10, "div");
             builder.AddAttribute(11, "class", "col-2 text-left");
-            builder.AddContent(12, (string)Lang["Week"]);
+            builder.AddContent(12, Lang["Week"]);
             builder.AddContent(13, " ");
             builder.AddContent(14, recordTimeDTO.WeekNumber);
             builder.CloseElement();
@@ -91,7 +91,7 @@ namespace PWA.Client.Pages
             builder.AddMarkupContent(20, "\r\n        ");
             builder.OpenElement(21, "div");
             builder.AddAttribute(22, "class", "col-2 text-right");
-            builder.AddContent(23, (string)Lang["Now"]);
+            builder.AddContent(23, Lang["Now"]);
             builder.AddContent(24, " ");
             builder.AddContent(25, recordTimeDTO.DateActive.ToString("HH:mm"));
             builder.CloseElement();
@@ -125,7 +125,7 @@ namespace PWA.Client.Pages
                     formBuilder.OpenElement(43, "button");
                     formBuilder.AddAttribute(44, "type", "submit");
                     formBuilder.AddAttribute(45, "class", "btn btn-sq-lg btn-info");
-                    formBuilder.AddContent(46, (string)Lang["RegisterStandByDay"]);
+                    formBuilder.AddContent(46, Lang["RegisterStandByDay"]);
                     formBuilder.CloseElement();
                     formBuilder.CloseElement();
                 }));
@@ -136,7 +136,7 @@ namespace PWA.Client.Pages
                 builder.OpenElement(47, "div");
                 builder.AddAttribute(48, "class", "alert alert-success col-6 offset-3");
                 builder.AddAttribute(49, "role", "alert");
-                builder.AddContent(50, (string)Lang["StandByDayRegisteredForDate"]);
+                builder.AddContent(50, Lang["StandByDayRegisteredForDate"]);
                 builder.CloseElement();
             }
             builder.CloseElement();
@@ -148,7 +148,7 @@ namespace PWA.Client.Pages
             builder.OpenElement(54, "div");
             builder.AddAttribute(55, "class", "text-center col-12");
             builder.OpenElement(56, "h1");
-            builder.AddContent(57, (string)Lang["StandByAssignment"]);
+            builder.AddContent(57, Lang["StandByAssignment"]);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();
@@ -185,7 +185,7 @@ namespace PWA.Client.Pages
                 formBuilder.OpenElement(78, "label");
                 formBuilder.AddAttribute(79, "class", "control-label");
                 formBuilder.AddAttribute(80, "for", "CustomerName");
-                formBuilder.AddContent(81, (string)Lang["CustomerName"]);
+                formBuilder.AddContent(81, Lang["CustomerName"]);
                 formBuilder.CloseElement();
                 if (string.IsNullOrEmpty(recordTimeDTO.CustomerName))
                 {
@@ -249,7 +249,7 @@ namespace PWA.Client.Pages
                     formBuilder.AddAttribute(118, "type", "submit");
                     formBuilder.AddAttribute(119, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, changeFormId));
                     formBuilder.AddAttribute(120, "class", "btn btn-info");
-                    formBuilder.AddContent(121, (string)Lang["ApproveHours"]);
+                    formBuilder.AddContent(121, Lang["ApproveHours"]);
                     formBuilder.CloseElement();
                     formBuilder.CloseElement();
                 }));

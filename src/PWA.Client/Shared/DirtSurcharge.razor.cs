@@ -66,7 +66,7 @@ namespace PWA.Client.Shared
             catch (Exception ex)
             {
                 disabled = true; messageStyles = "color:red";
-                this.message = (string)Lang["ErrorProcessingForm"] + ex;
+                this.message = Lang["ErrorProcessingForm"] + ex;
             }
         }
         private void SetTimeRecordDetailsTime(string value) 
