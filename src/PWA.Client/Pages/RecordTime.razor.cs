@@ -283,7 +283,7 @@ public class RecordTime  : ComponentBase, IDisposable
                 formBuilder.OpenElement(0, "input");
                 formBuilder.AddAttribute(1, "type", "hidden");
                 formBuilder.AddAttribute(2, "value", BindConverter.FormatValue(recordTimeDTO.DateActive));
-                formBuilder.AddAttribute(3, "onchange", EventCallback.Factory.CreateBinder(this, new Action<DateTimeOffset>(value => recordTimeDTO.DateActive = value), recordTimeDTO.DateActive));
+                formBuilder.AddAttribute(3, "onchange", EventCallback.Factory.CreateBinder(this, value => recordTimeDTO.DateActive = value, recordTimeDTO.DateActive));
                 formBuilder.SetUpdatesAttributeName("value");
                 formBuilder.CloseElement();
 

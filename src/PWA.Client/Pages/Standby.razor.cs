@@ -176,7 +176,7 @@ namespace PWA.Client.Pages
                 formBuilder.OpenElement(71, "input");
                 formBuilder.AddAttribute(72, "type", "hidden");
                 formBuilder.AddAttribute(73, "value", BindConverter.FormatValue(recordTimeDTO.DateActive));
-                formBuilder.AddAttribute(74, "onchange", EventCallback.Factory.CreateBinder(this, new Action<DateTimeOffset>(value => recordTimeDTO.DateActive = value), recordTimeDTO.DateActive));
+                formBuilder.AddAttribute(74, "onchange", EventCallback.Factory.CreateBinder(this, value => recordTimeDTO.DateActive = value, recordTimeDTO.DateActive));
                 formBuilder.SetUpdatesAttributeName("value");
                 formBuilder.CloseElement();
                 formBuilder.AddMarkupContent(75, "\r\n                    ");

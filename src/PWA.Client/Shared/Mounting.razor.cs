@@ -47,7 +47,7 @@ namespace PWA.Client.Shared
 
             builder.OpenComponent<EditForm>(2);
             builder.AddAttribute(3, "Model", recordTimeDTO);
-            builder.AddAttribute(4, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<EditContext, Task>(HandleValidSubmitAddMountingDetails)));
+            builder.AddAttribute(4, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, HandleValidSubmitAddMountingDetails));
             builder.AddAttribute(5, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
             {
                 formBuilder.OpenComponent<RadzenCard>(6);
@@ -59,8 +59,8 @@ namespace PWA.Client.Shared
 
                     cardBuilder.OpenElement(10, "input");
                     cardBuilder.AddAttribute(11, "type", "hidden");
-                    cardBuilder.AddAttribute(12, "value", BindConverter.FormatValue(recordTimeDTO.DateActive, culture: null));
-                    cardBuilder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, new Action<DateTimeOffset>(value => recordTimeDTO.DateActive = value), recordTimeDTO.DateActive, culture: null));
+                    cardBuilder.AddAttribute(12, "value", BindConverter.FormatValue(recordTimeDTO.DateActive));
+                    cardBuilder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, value => recordTimeDTO.DateActive = value, recordTimeDTO.DateActive));
                     cardBuilder.SetUpdatesAttributeName("value");
                     cardBuilder.CloseElement();
 
@@ -78,7 +78,7 @@ namespace PWA.Client.Shared
                     cardBuilder.AddContent(22, Lang["OrderCustomerReason"].Value);
                     cardBuilder.OpenComponent<InputText>(23);
                     cardBuilder.AddAttribute(24, "Value", recordTimeDTO.MountingOrder);
-                    cardBuilder.AddAttribute(25, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => recordTimeDTO.MountingOrder = value)));
+                    cardBuilder.AddAttribute(25, "ValueChanged", EventCallback.Factory.Create<string>(this, value => recordTimeDTO.MountingOrder = value));
                     cardBuilder.AddAttribute(26, "ValueExpression", (Expression<Func<string>>)(() => recordTimeDTO.MountingOrder));
                     cardBuilder.CloseComponent();
                     cardBuilder.OpenComponent<ValidationMessage<string>>(27);
@@ -92,7 +92,7 @@ namespace PWA.Client.Shared
                     cardBuilder.OpenElement(32, "input");
                     cardBuilder.AddAttribute(33, "type", "time");
                     cardBuilder.AddAttribute(34, "value", recordTimeDTO.MountingTimeString);
-                    cardBuilder.AddAttribute(35, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, new Action<ChangeEventArgs>(eventArgs => SetTimeRecordDetailsTime(eventArgs.Value.ToString()))));
+                    cardBuilder.AddAttribute(35, "onchange", EventCallback.Factory.Create<ChangeEventArgs>(this, eventArgs => SetTimeRecordDetailsTime(eventArgs.Value.ToString())));
                     cardBuilder.CloseElement();
                     cardBuilder.CloseElement();
 
@@ -114,7 +114,7 @@ namespace PWA.Client.Shared
                     formBuilder.CloseElement();
                 }
                 formBuilder.OpenComponent<RadzenButton>(44);
-                formBuilder.AddAttribute(45, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(args => dialogService.Close(false))));
+                formBuilder.AddAttribute(45, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, args => dialogService.Close(false)));
                 formBuilder.AddAttribute(46, "ButtonStyle", ButtonStyle.Secondary);
                 formBuilder.AddAttribute(47, "Text", Lang["Close"].Value);
                 formBuilder.AddAttribute(48, "Style", "margin-bottom: 10px; width: 150px");

@@ -47,7 +47,7 @@ namespace PWA.Client.Shared
 
             builder.OpenComponent<EditForm>(2);
             builder.AddAttribute(3, "Model", recordTimeDTO);
-            builder.AddAttribute(4, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, new Func<EditContext, Task>(HandleValidSubmitAddCantinaDetails)));
+            builder.AddAttribute(4, "OnValidSubmit", EventCallback.Factory.Create<EditContext>(this, HandleValidSubmitAddCantinaDetails));
             builder.AddAttribute(5, "ChildContent", (RenderFragment<EditContext>)(context => formBuilder =>
             {
                 formBuilder.OpenComponent<DataAnnotationsValidator>(6);
@@ -71,7 +71,7 @@ namespace PWA.Client.Shared
                     cardBuilder.AddContent(18, Lang["OrderCustomerReason"].Value);
                     cardBuilder.OpenComponent<InputText>(19);
                     cardBuilder.AddAttribute(20, "Value", recordTimeDTO.NoCantinaOrder);
-                    cardBuilder.AddAttribute(21, "ValueChanged", EventCallback.Factory.Create<string>(this, new Action<string>(value => recordTimeDTO.NoCantinaOrder = value)));
+                    cardBuilder.AddAttribute(21, "ValueChanged", EventCallback.Factory.Create<string>(this, value => recordTimeDTO.NoCantinaOrder = value));
                     cardBuilder.AddAttribute(22, "ValueExpression", (Expression<Func<string>>)(() => recordTimeDTO.NoCantinaOrder));
                     cardBuilder.CloseComponent();
                     cardBuilder.OpenComponent<ValidationMessage<string>>(23);
@@ -97,7 +97,7 @@ namespace PWA.Client.Shared
                     formBuilder.CloseElement();
                 }
                 formBuilder.OpenComponent<RadzenButton>(33);
-                formBuilder.AddAttribute(34, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, new Action<MouseEventArgs>(args => dialogService.Close(false))));
+                formBuilder.AddAttribute(34, "Click", EventCallback.Factory.Create<MouseEventArgs>(this, args => dialogService.Close(false)));
                 formBuilder.AddAttribute(35, "ButtonStyle", ButtonStyle.Secondary);
                 formBuilder.AddAttribute(36, "Text", Lang["Close"].Value);
                 formBuilder.AddAttribute(37, "Style", "margin-bottom: 10px; width: 150px");

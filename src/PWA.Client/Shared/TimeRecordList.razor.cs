@@ -98,7 +98,7 @@ namespace PWA.Client.Shared
                     form.AddAttribute(7, "type", "hidden");
                     form.AddAttribute(8, "id", "TimeRecordId");
                     form.AddAttribute(9, "value", BindConverter.FormatValue(item.TimeRecordId));
-                    form.AddAttribute(10, "onchange", EventCallback.Factory.CreateBinder(this, new Action<int>(value => item.TimeRecordId = value), item.TimeRecordId));
+                    form.AddAttribute(10, "onchange", EventCallback.Factory.CreateBinder(this, value => item.TimeRecordId = value, item.TimeRecordId));
                     form.SetUpdatesAttributeName("value");
                     form.CloseElement();
                     form.OpenElement(11, "div");
