@@ -148,10 +148,13 @@ public class RecordTimeTests : PageTest
     public async Task No_cantina_shows_why_the_server_refused_it_and_that_a_failed_post_failed()
     {
         var day = await StampedRecord();
+        day.NoCantinaOrder = "Order 9";
+        await Http.PostAsJsonAsync("api/RecordTime/PostAddCantinaDetailsAsync", day);
         Services.GetRequiredService<NavigationManager>().NavigateTo($"nocantina/{day.TimeRecordId}");
         var app = Render<App>();
-        app.WaitForAssertion(() => Assert.NotNull(app.Find("form")), Wait);
+        app.WaitForAssertion(() => Assert.Equal("Order 9", app.Find("input:not([type])").GetAttribute("value")), Wait);
 
+        app.Find("input:not([type])").Change("");
         await app.Find("form").SubmitAsync();
         Assert.Contains("Please fill in the order, customer or reason", app.Find("div[style='color:red']").TextContent);
 
